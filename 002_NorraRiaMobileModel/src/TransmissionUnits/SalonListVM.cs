@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace NorraRia.Mobile.Model.TransmissionUnits
+{
+    /// <summary>
+    /// List of salons shown to the user.
+    /// </summary>
+    public class SalonListVM
+    {
+        public List<SalonVM> Salons { get; set; }
+    }
+}
