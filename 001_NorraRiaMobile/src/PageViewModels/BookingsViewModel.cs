@@ -227,7 +227,7 @@ namespace NorraRia.Mobile.PageViewModels
 
             switch (booking.BookingAction)
             {
-                case BookingViewModel.Action.Reschedule:
+                case BookingViewModel.Action.RescheduleOrRebook:
                     // The last two arguments are opposites: the first is true for a past booking
                     // and the second is true for a future one.
                     await ViewModelNavigation.PushAsync(new SelectServicePageViewModel(Salon, _clientId,
@@ -241,7 +241,7 @@ namespace NorraRia.Mobile.PageViewModels
                 case BookingViewModel.Action.Cancel:
                     await ViewModelNavigation.PushAsync(new CancelBookingViewModel(Salon, _clientId, booking));
                     break;
-                case BookingViewModel.Action.NoAction:
+                case BookingViewModel.Action.Unset:
                     break;
 
                 default:

@@ -311,11 +311,11 @@ namespace NorraRia.Mobile.PageViewModels
 
                 switch (Salon.WhoShouldPayDeposits)
                 {
-                    case Salon.OnlineBookingDepositsWhoShouldPay.Nobody:
+                    case Salon.OnlineBookingDepositsWhoShouldPay.NoOne:
                         return false;
-                    case Salon.OnlineBookingDepositsWhoShouldPay.AllClients:
+                    case Salon.OnlineBookingDepositsWhoShouldPay.Everyone:
                         return true;
-                    case Salon.OnlineBookingDepositsWhoShouldPay.OnlyNewClients:
+                    case Salon.OnlineBookingDepositsWhoShouldPay.FirstTimeBooking:
                         return App.PreviousCompletedBookingCount <= 0;
                     default:
                         throw new ArgumentOutOfRangeException();

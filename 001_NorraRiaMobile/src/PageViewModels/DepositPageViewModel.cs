@@ -28,7 +28,7 @@ namespace NorraRia.Mobile.PageViewModels
             _createBooking = createBooking;
             _createBooking.OrderId = createBooking.Reschedule ? $"{Salon.CustomerId}-{createBooking.BookingId}" : $"{Salon.CustomerId}-{createBooking.PendingBookingId}";
 
-            Url = $"https://api2.bookingservice.example/Home/MobileAppDeposit?salonId={Salon.CustomerId}&orderId={_createBooking.OrderId}&amount={(int)(_createBooking.DepositAmount * 100)}";
+            Url = $"https://api2.bookingservice.example/Home/MobileAppDeposit?salonId={Salon.CustomerId}&orderId={_createBooking.OrderId}&amount={(int)(_createBooking.DepositAmount * 100)}".WithApiUrl();
 
             IsLoading = false;
         }

@@ -231,7 +231,7 @@ namespace NorraRia.Mobile.PageViewModels
                 SalonId = Salon.CustomerId
             };
 
-            string url = "https://api.bookingservice.example/api/CustomisedMobileClientLogin";
+            string url = "https://api.bookingservice.example/api/CustomisedMobileClientLogin".WithApiUrl();
             var content = await t.PostAsJsonAsync(url, t1).Result.Content.ReadAsStringAsync();
             var response = JsonConvert.DeserializeObject<ClientLoginTU>(content);
             

@@ -224,6 +224,33 @@ namespace NorraRia.Mobile.PageViewModels
             }
         }
 
+        public string EmailAddress
+        {
+            get
+            {
+                if (RegisterTU != null)
+                {
+                    return RegisterTU.EmailAddress;
+                }
+                return string.Empty;
+            }
+            set
+            {
+                try
+                {
+                    if (value == RegisterTU.EmailAddress)
+                        return;
+    
+                    RegisterTU.EmailAddress = value;
+                    OnPropertyChanged(nameof(EmailAddress));
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e);
+                }
+            }
+        }
+
         public string ConfirmMobileNumber
         {
             get
@@ -453,7 +480,7 @@ namespace NorraRia.Mobile.PageViewModels
 
                 if (model != null)
                 {
-                    if (model.Status == RegisterTU.RegisterStatus.StatusOk)
+                    if (model.Status == RegisterTU.RegisterStatus.Success)
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {

@@ -488,9 +488,9 @@ namespace NorraRia.Mobile.PageViewModels
                     {
                         ClientLoginTU = loginResult;
 
-                        // Only LoginOk counts as logged in; a null result throws and is caught
+                        // Only Success counts as logged in; a null result throws and is caught
                         // below, leaving IsLoading true.
-                        IsLoggedIn = loginResult.Status == ClientLoginTU.ClientLoginStatus.LoginOk;
+                        IsLoggedIn = loginResult.Status == ClientLoginTU.ClientLoginStatus.Success;
                         IsLoading = false;
 
                         if (IsLoggedIn)

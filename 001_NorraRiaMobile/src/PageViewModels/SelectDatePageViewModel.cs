@@ -513,7 +513,7 @@ namespace NorraRia.Mobile.PageViewModels
             // Only a change of the day's SelectedDate counts as picking that day. Other property
             // changes raised by updating the day, such as selectability or visibility, are
             // ignored.
-            if (!e.PropertyName.Equals(nameof(CalendarDay.SelectedDate)))
+            if (!e.PropertyName.Equals("SelectedDate"))
             {
                 return;
             }

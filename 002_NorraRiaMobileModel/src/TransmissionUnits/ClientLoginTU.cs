@@ -47,7 +47,8 @@ namespace NorraRia.Mobile.Model.TransmissionUnits
             NotFound,
             Disabled,
             Duplicates,
-            Failure
+            Failure,
+            CommsError
         }
     }
 }

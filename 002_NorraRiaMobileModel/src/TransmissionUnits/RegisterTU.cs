@@ -56,7 +56,8 @@ namespace NorraRia.Mobile.Model.TransmissionUnits
         {
             Success,
             AlreadyExists,
-            Failure
+            Failure,
+            CommsError
         }
     }
 }

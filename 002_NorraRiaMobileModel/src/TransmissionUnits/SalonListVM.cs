@@ -7,6 +7,6 @@ namespace NorraRia.Mobile.Model.TransmissionUnits
     /// </summary>
     public class SalonListVM
     {
-        public List<SalonVM> Salons { get; set; }
+        public List<Salon> Salons { get; set; }
     }
 }

@@ -13,13 +13,13 @@ namespace NorraRia.Mobile.Services.Classes
 {
 	public class OnlineBookingService : IOnlineBookingService
 	{
-		private string Url = "https://api.salon-booking.example";
+		private string Url = "https://api.salon-booking.example".WithApiUrl();
 
 		public List<Salon> GetSalons(string salonIdentifier)
 		{
 			var httpClient = new HttpClient();
 
-			var salonList = JsonConvert.DeserializeObject<SalonList>(httpClient.GetStringAsync(Url + "/api/XamarinApp?clientMobileAppIdentifier=" + salonIdentifier).Result);
+			var salonList = JsonConvert.DeserializeObject<SalonListVM>(httpClient.GetStringAsync(Url + "/api/XamarinApp?clientMobileAppIdentifier=" + salonIdentifier).Result);
 
 			return salonList.Salons.Select(x =>new Salon {
 				Latitude=x.Latitude,
@@ -121,7 +121,7 @@ namespace NorraRia.Mobile.Services.Classes
 
 			httpClient.SetAuthorizationHeader("YOUR_REMOTE_ACCESS_KEY");
 
-			return JsonConvert.DeserializeObject<List<RemoteAccess>>(await httpClient.PostAsJsonAsync("https://api.salon-booking.example/api/XamarinRemoteAccess", remoteAccessCodes).Result.Content.ReadAsStringAsync());
+			return JsonConvert.DeserializeObject<List<RemoteAccess>>(await httpClient.PostAsJsonAsync("https://api.salon-booking.example/api/XamarinRemoteAccess".WithApiUrl(), remoteAccessCodes).Result.Content.ReadAsStringAsync());
 		}
 
 		public async Task<AvailableServicesTU> GetAvailableServicesAsync(string mobileNumber, int clientId, int customerId, int? bookingId)

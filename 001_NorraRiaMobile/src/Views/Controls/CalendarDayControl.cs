@@ -47,7 +47,7 @@ namespace NorraRia.Mobile.Views.Controls
         /// </summary>
         public void Hide()
         {
-            FadeTo(0, 300);
+            this.FadeTo(0, 300);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace NorraRia.Mobile.Views.Controls
         /// </summary>
         public void Show()
         {
-            FadeTo(1, 300);
+            this.FadeTo(1, 300);
         }
 
 

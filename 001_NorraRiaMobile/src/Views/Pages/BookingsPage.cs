@@ -44,7 +44,7 @@ namespace NorraRia.Mobile.Views.Pages
 
             // Binds to the view model's Bookings so that replacing the list fires
             // BookingsPropertyChanged.
-            SetBinding(BookingsProperty, "Bookings");
+            this.SetBinding(BookingsProperty, "Bookings");
 
             var indicator = new NorraRiaActivityIndicator()
             {

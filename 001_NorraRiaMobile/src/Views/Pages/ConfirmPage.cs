@@ -32,7 +32,7 @@ namespace NorraRia.Mobile.Views.Pages
         {
             Message = new MessageWithFrame("Please check your booking and click Confirm");
 
-            SetBinding(TitleProperty, nameof(ConfirmBookingPageViewModel.CountDownPageTitle));
+            this.SetBinding(TitleProperty, nameof(ConfirmBookingPageViewModel.CountDownPageTitle));
 
             ConfirmBtn = new Button
             {

@@ -10,7 +10,6 @@ using NorraRia.Mobile.Classes.Navigation;
 using System.Linq;
 using NorraRia.Mobile.Classes;
 
-using NorraRia.Mobile.Core.ViewModels;
 
 namespace NorraRia.Mobile.Views.Pages
 {

@@ -5,8 +5,6 @@ using NorraRia.Mobile.Classes.Controls;
 using NorraRia.Mobile.Classes.Navigation;
 using NorraRia.Mobile.Core.Converters;
 using NorraRia.Mobile.Core.Extensions;
-using NorraRia.Mobile.Core.Helpers;
-using NorraRia.Mobile.Model.Helpers;
 using NorraRia.Mobile.PageViewModels;
 using NorraRia.Mobile.Views.Controls;
 

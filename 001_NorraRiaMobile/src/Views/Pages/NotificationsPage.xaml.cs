@@ -24,7 +24,7 @@ namespace NorraRia.Mobile.Views.Pages
 
             // Whenever the view model's Notifications value changes, this binding makes
             // NotificationsPropertyChanged rebuild the list.
-            SetBinding(NotificationsProperty, "Notifications");
+            this.SetBinding(NotificationsProperty, "Notifications");
             
             var activityIndicator = new NorraRiaActivityIndicator
             {

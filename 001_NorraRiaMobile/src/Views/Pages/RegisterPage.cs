@@ -333,6 +333,7 @@ namespace NorraRia.Mobile.Views.Pages
                             MobileNumber,
                             MobileNumberError,
                             ConfirmMobileNumber,
+                            EmailAddress,
                             _registerBtn,
                             _cancelBtn
                         }

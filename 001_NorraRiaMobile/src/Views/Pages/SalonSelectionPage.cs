@@ -4,19 +4,10 @@ using Newtonsoft.Json.Linq;
 using NorraRia.Mobile.Classes;
 using NorraRia.Mobile.Classes.Controls;
 using NorraRia.Mobile.Classes.Navigation;
-using NorraRia.Mobile.Classes.Providers;
 using NorraRia.Mobile.Core.Converters;
-using NorraRia.Mobile.Core.Localization;
-using NorraRia.Mobile.Core.Static;
 using NorraRia.Mobile.Model;
-using NorraRia.Mobile.Model.Services.Responses;
 using NorraRia.Mobile.PageViewModels;
-using NorraRia.Mobile.PopupViewModels;
-using NorraRia.Mobile.Services;
-using NorraRia.Mobile.Services.Services.ApiServices;
-using NorraRia.Mobile.Services.Services.ApiServices.Models;
 using NorraRia.Mobile.Views.Controls;
-using NorraRia.Mobile.Views.Popups;
 using Xamarin.Forms;
 
 namespace NorraRia.Mobile.Views.Pages

@@ -1,16 +1,11 @@
 using System;
 using NorraRia.Mobile.Classes;
 using NorraRia.Mobile.Classes.Controls;
-using NorraRia.Mobile.Classes.Converters;
 using NorraRia.Mobile.Classes.Navigation;
 using NorraRia.Mobile.Core.Converters;
 using NorraRia.Mobile.Core.Extensions;
-using NorraRia.Mobile.Core.Messages.Content;
 using NorraRia.Mobile.Model;
-using NorraRia.Mobile.Model.Services.Responses;
 using NorraRia.Mobile.PageViewModels;
-using NorraRia.Mobile.Services.Services.ApiServices;
-using NorraRia.Mobile.Services.Services.ApiServices.Models;
 using NorraRia.Mobile.Views.Controls;
 using Xamarin.Forms;
 
@@ -31,7 +26,7 @@ namespace NorraRia.Mobile.Views.Pages
 			try
 			{
 				// The page title and the header label both follow the view model's SalonName.
-				SetBinding(TitleProperty, "SalonName");
+				this.SetBinding(TitleProperty, "SalonName");
 
 				var headerSalonNameLabel = new NorraRiaLabel
 				{

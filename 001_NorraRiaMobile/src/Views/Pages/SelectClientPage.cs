@@ -2,9 +2,7 @@ using NorraRia.Mobile.Classes;
 using NorraRia.Mobile.Classes.Controls;
 using NorraRia.Mobile.Classes.Navigation;
 using NorraRia.Mobile.Core.Extensions;
-using NorraRia.Mobile.Model.TransmissionUnits.ClientLoginTU;
 using NorraRia.Mobile.PageViewModels;
-using NorraRia.Mobile.Resources;
 using NorraRia.Mobile.Views.Controls;
 using Xamarin.Forms;
 
@@ -37,8 +35,8 @@ namespace NorraRia.Mobile.Views.Pages
 
             // IsLoading is bound by name on the page's BindingContext, so the spinner reflects the
             // view model's flag, not the page's own property.
-            activityIndicator.SetBinding(IsVisibleProperty, nameof(IsLoading));
-            activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(IsLoading));
+            activityIndicator.SetBinding(IsVisibleProperty, nameof(ViewModel.IsLoading));
+            activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(ViewModel.IsLoading));
 
 
             _stackLayout = new StackLayout

@@ -3,8 +3,6 @@ using NorraRia.Mobile.Classes.Controls;
 using NorraRia.Mobile.Classes.Navigation;
 using NorraRia.Mobile.Core.Extensions;
 using NorraRia.Mobile.PageViewModels;
-using NorraRia.Mobile.Resources;
-using NorraRia.Mobile.Views.Cells;
 using NorraRia.Mobile.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -37,7 +35,7 @@ namespace NorraRia.Mobile.Views.Pages
 
                  // Any change of IsLoaded, true or false, rebuilds the category list through
                  // IsLoadedPropertyChanged.
-                 SetBinding(IsLoadedProperty, nameof(ViewModel.IsLoaded));
+                 this.SetBinding(IsLoadedProperty, nameof(ViewModel.IsLoaded));
 
 
                 Title = "Select Services";
@@ -87,8 +85,8 @@ namespace NorraRia.Mobile.Views.Pages
 
                 };
 
-                activityIndicator.SetBinding(IsVisibleProperty, nameof(IsLoading));
-                activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(IsLoading));
+                activityIndicator.SetBinding(IsVisibleProperty, nameof(ViewModel.IsLoading));
+                activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(ViewModel.IsLoading));
 
 
                 // Only this inner layout is rebuilt by Refresh; the warnings and Cancel button

@@ -3,8 +3,6 @@ using NorraRia.Mobile.Classes.Controls;
 using NorraRia.Mobile.Classes.Navigation;
 using NorraRia.Mobile.Core.Extensions;
 using NorraRia.Mobile.PageViewModels;
-using NorraRia.Mobile.Resources;
-using NorraRia.Mobile.Views.Cells;
 using System.Linq;
 using NorraRia.Mobile.Model;
 using NorraRia.Mobile.Views.Controls;
@@ -32,7 +30,7 @@ namespace NorraRia.Mobile.Views.Pages
                 propertyChanged: IsLoadedPropertyChanged);
         public StylistSelectorPage()
         {
-            SetBinding(IsLoadedProperty, nameof(ViewModel.IsLoaded));
+            this.SetBinding(IsLoadedProperty, nameof(ViewModel.IsLoaded));
 
             Title = "Select Team Member";
             
@@ -61,8 +59,8 @@ namespace NorraRia.Mobile.Views.Pages
 
             };
 
-            activityIndicator.SetBinding(IsVisibleProperty, nameof(IsLoading));
-            activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(IsLoading));
+            activityIndicator.SetBinding(IsVisibleProperty, nameof(ViewModel.IsLoading));
+            activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(ViewModel.IsLoading));
 
 
             _stackLayout = new StackLayout

@@ -2,12 +2,12 @@ using System;
 using System.Globalization;
 using Xamarin.Forms;
 
-namespace NorraRia.Mobile.ValueConverters
+namespace NorraRia.Mobile.Core.Converters
 {
     /// <summary>
     /// Inverts a bool in both directions; a null or non-bool value throws an invalid cast.
     /// </summary>
-    public class BooleanNegationConverter : IValueConverter
+    public class InverseBooleanConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
