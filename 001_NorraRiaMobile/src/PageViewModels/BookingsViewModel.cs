@@ -28,10 +28,9 @@ namespace NorraRia.Mobile.PageViewModels
         public BookingsViewModel(Salon salon, int clientId)
         {
             Title = "Bookings";
-            // Setting Salon starts the load, so _clientId is still 0 when the fetch reads
-            // ClientId.
-            Salon = salon;
+            // Setting Salon starts the load, which reads ClientId, so the client is set first.
             _clientId = clientId;
+            Salon = salon;
         }
 
         public int ClientId

@@ -122,7 +122,7 @@ namespace NorraRia.Mobile.Views.Controls
             };
 
             //bind tag
-            _callUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "_salonNumber");
+            _callUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "SalonNumber");
 
             //tapped
             var callUsTapGestureRecogniser = new TapGestureRecognizer();
@@ -134,7 +134,7 @@ namespace NorraRia.Mobile.Views.Controls
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
             //bind tag
-            _findUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "_address");
+            _findUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "Address");
 
             //tapped
             var findUsTapGestureRecogniser = new TapGestureRecognizer();
@@ -147,7 +147,7 @@ namespace NorraRia.Mobile.Views.Controls
             };
 
             //bind tag
-            _emailUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "_emailAddress");
+            _emailUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "EmailAddress");
 
             //tapped
             var emailUsUsTapGestureRecogniser = new TapGestureRecognizer();
@@ -160,7 +160,7 @@ namespace NorraRia.Mobile.Views.Controls
             };
 
             //bind tag
-            _websiteItem.SetBinding(InfoPaneltem.TitleTextProperty, "_website");
+            _websiteItem.SetBinding(InfoPaneltem.TitleTextProperty, "Website");
             // Visibility comes from the binding context's HasWebSite. WebsitePropertyChanged can
             // also hide the row directly.
             _websiteItem.SetBinding(IsVisibleProperty, "HasWebSite");
