@@ -61,7 +61,7 @@ namespace NorraRia.Phone
             var rest = match.Groups[2].Value;
             _queue.Enqueue(() => Touch(verb, rest));
             if (verb == "wait")
-                _queue.Drain(TimeSpan.FromSeconds(2), Follow);
+                _queue.RunFor(TimeSpan.FromSeconds(2), Follow);
             Settle();
             return Screen();
         }
@@ -190,10 +190,11 @@ namespace NorraRia.Phone
             var text = new StringBuilder();
             var page = CurrentPage();
             text.AppendLine($"==== {page?.Title} ====");
+            if (Environment.GetEnvironmentVariable("PHONE_DEBUG") != null) text.AppendLine("stack: " + string.Join(" / ", App.MainPage.Navigation.NavigationStack.Select(x => x.GetType().Name)));
             if (page is ContentPage contentPage)
                 Write(contentPage.Content, text);
             foreach (var item in page?.ToolbarItems ?? new List<ToolbarItem>())
-                text.AppendLine($"[{Number(item)}] toolbar: {item.Text}");
+                text.AppendLine($"[{Number(item)}] toolbar: {item.Text}{(item.IsEnabled ? "" : " disabled")}");
             return text.ToString();
         }
 
@@ -214,7 +215,7 @@ namespace NorraRia.Phone
             switch (element)
             {
                 case Button button:
-                    text.AppendLine($"[{Number(button)}] ({button.Text}){(button.IsEnabled ? "" : " disabled")}");
+                    text.AppendLine($"[{Number(button)}] ({Icons(button.Text)}){(button.IsEnabled ? "" : " disabled")}");
                     return;
                 case Entry entry:
                     text.AppendLine($"[{Number(entry)}] <{entry.Placeholder}>: {entry.Text}");
@@ -233,7 +234,7 @@ namespace NorraRia.Phone
                 case Label label:
                     var labelText = label.FormattedText?.ToString() ?? label.Text;
                     if (!string.IsNullOrWhiteSpace(labelText))
-                        text.AppendLine(labelText.Trim());
+                        text.AppendLine(Icons(labelText.Trim()));
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -248,6 +249,8 @@ namespace NorraRia.Phone
             foreach (var child in ordered.ToList())
                 Write(child, text);
         }
+
+        private static string Icons(string text) => text == null ? null : Regex.Replace(text, @"[\uE000-\uF8FF]", x => $"[icon {(int) x.Value[0]:x}]");
 
         private static string Display(Picker picker, object item)
         {

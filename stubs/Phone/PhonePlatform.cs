@@ -58,6 +58,22 @@ namespace NorraRia.Phone
             }
         }
 
+        /// <summary>
+        /// Runs the queued actions for the given time.
+        /// </summary>
+        public void RunFor(TimeSpan time, Action afterEach)
+        {
+            var started = Stopwatch.StartNew();
+            while (started.Elapsed < time)
+            {
+                if (_actions.TryTake(out var action, 20))
+                {
+                    Run(action);
+                    afterEach();
+                }
+            }
+        }
+
         private static void Run(Action action)
         {
             try
