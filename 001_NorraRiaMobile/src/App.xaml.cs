@@ -119,7 +119,7 @@ namespace NorraRia.Mobile
             Device.BeginInvokeOnMainThread(async () =>
             {
                 NotificationsTU notificationsTU = await ApiService.GetNotificationsAsync(CurrentLocalStorage.MobileNumber, customerId);
-                Database.EnsuteNotificationsAsync(customerId, notificationsTU).Wait();
+                await Database.EnsuteNotificationsAsync(customerId, notificationsTU);
 
                 int badgeCount = await Database.CountNotReadNotificationsAsync(customerId);
                 if (badgeCount != 0)

@@ -51,6 +51,12 @@ namespace NorraRia.BookingService
             app.MapPost("/api/XamarinRemoteAccess", Handle<List<string>>(RemoteAccess));
             app.MapPut("/api/XamarinDeposit", Handle<DepositTU>(Deposit));
             app.MapGet("/Home/MobileAppDeposit", (int salonId, string orderId, int amount) => Locked(() => PaymentPage(salonId, orderId, amount)));
+            // The salon sends a client a notification, as its own desk would before the push goes out.
+            app.MapPost("/stub/notifications/{customerId:int}", async (HttpRequest request, int customerId) =>
+            {
+                var notification = await Read<NotificationTU>(request);
+                return Locked(() => SendNotification(request, customerId, notification));
+            });
             // Only a test calls this: the payment page answers unpaid until it is told to pay.
             app.MapPost("/stub/deposit-outcome", (bool pay) => Locked(() =>
             {
@@ -433,6 +439,26 @@ namespace NorraRia.BookingService
 
             record.HasBeenRead = notification.HasBeenRead;
             record.Deleted = notification.Deleted;
+            return Json(ToTU(record));
+        }
+
+        private IResult SendNotification(HttpRequest request, int customerId, NotificationTU notification)
+        {
+            var client = Caller(request, customerId);
+            if (client == null)
+                return Results.NotFound();
+
+            var record = new NotificationRecord
+            {
+                MobileAppPushNotificationId = _store.NextId(_store.Notifications.Select(x => x.MobileAppPushNotificationId)),
+                MobileAppUserSalonNotificationId = _store.NextId(_store.Notifications.Select(x => x.MobileAppUserSalonNotificationId)),
+                ClientId = client.ClientId,
+                SalonId = customerId,
+                Title = notification.Title,
+                Body = notification.Body,
+                CreatedDate = DateTime.Now
+            };
+            _store.Notifications.Add(record);
             return Json(ToTU(record));
         }
 
