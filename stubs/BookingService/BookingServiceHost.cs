@@ -11,10 +11,12 @@ namespace NorraRia.BookingService
     {
         public static WebApplication Build(string[] args, string dataPath)
         {
+            var store = Store.Load(dataPath);
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.ClearProviders();
+            builder.Services.AddSingleton(store);
             var app = builder.Build();
-            new Endpoints(Store.Load(dataPath)).Map(app);
+            new Endpoints(store).Map(app);
             return app;
         }
     }

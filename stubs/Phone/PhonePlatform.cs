@@ -37,8 +37,8 @@ namespace NorraRia.Phone
         }
 
         /// <summary>
-        /// Runs the queued actions until nothing has been queued, and no HTTP call has been under way,
-        /// for the quiet time.
+        /// Runs the queued actions until nothing has been queued, no HTTP call has been under way and
+        /// no background work has been waiting, for the quiet time.
         /// </summary>
         public void Drain(TimeSpan quiet, Action afterEach)
         {
@@ -51,7 +51,7 @@ namespace NorraRia.Phone
                     afterEach();
                     idleSince.Restart();
                 }
-                else if (Volatile.Read(ref _httpInFlight) > 0)
+                else if (Volatile.Read(ref _httpInFlight) > 0 || ThreadPool.PendingWorkItemCount > 0)
                 {
                     idleSince.Restart();
                 }
