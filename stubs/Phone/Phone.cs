@@ -190,7 +190,6 @@ namespace NorraRia.Phone
             var text = new StringBuilder();
             var page = CurrentPage();
             text.AppendLine($"==== {page?.Title} ====");
-            if (Environment.GetEnvironmentVariable("PHONE_DEBUG") != null) text.AppendLine("stack: " + string.Join(" / ", App.MainPage.Navigation.NavigationStack.Select(x => x.GetType().Name)));
             if (page is ContentPage contentPage)
                 Write(contentPage.Content, text);
             foreach (var item in page?.ToolbarItems ?? new List<ToolbarItem>())

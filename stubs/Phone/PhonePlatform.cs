@@ -40,36 +40,28 @@ namespace NorraRia.Phone
         /// Runs the queued actions until nothing has been queued, no HTTP call has been under way and
         /// no background work has been waiting, for the quiet time.
         /// </summary>
-        public void Drain(TimeSpan quiet, Action afterEach)
-        {
-            var idleSince = Stopwatch.StartNew();
-            while (idleSince.Elapsed < quiet)
-            {
-                if (_actions.TryTake(out var action, 20))
-                {
-                    Run(action);
-                    afterEach();
-                    idleSince.Restart();
-                }
-                else if (Volatile.Read(ref _httpInFlight) > 0 || ThreadPool.PendingWorkItemCount > 0)
-                {
-                    idleSince.Restart();
-                }
-            }
-        }
+        public void Drain(TimeSpan quiet, Action afterEach) => Pump(quiet, true, afterEach);
 
         /// <summary>
         /// Runs the queued actions for the given time.
         /// </summary>
-        public void RunFor(TimeSpan time, Action afterEach)
+        public void RunFor(TimeSpan time, Action afterEach) => Pump(time, false, afterEach);
+
+        private void Pump(TimeSpan time, bool untilQuiet, Action afterEach)
         {
-            var started = Stopwatch.StartNew();
-            while (started.Elapsed < time)
+            var clock = Stopwatch.StartNew();
+            while (clock.Elapsed < time)
             {
                 if (_actions.TryTake(out var action, 20))
                 {
                     Run(action);
                     afterEach();
+                    if (untilQuiet)
+                        clock.Restart();
+                }
+                else if (untilQuiet && (Volatile.Read(ref _httpInFlight) > 0 || ThreadPool.PendingWorkItemCount > 0))
+                {
+                    clock.Restart();
                 }
             }
         }

@@ -246,7 +246,7 @@ namespace NorraRia.Mobile.Tests
         }
 
         [Fact]
-        public void Reschedule_MovesTheBookingWithItsServicesPreselected()
+        public void RescheduleOrRebook_MovesAFutureBookingOrBooksAPastOneAgain()
         {
             using var session = new Session();
             session.LogIn();
@@ -259,6 +259,12 @@ namespace NorraRia.Mobile.Tests
             Assert.Equal(2, session.Store.Bookings.Count);
             Assert.NotEqual(DateTime.Today.AddDays(7), booking.BookingDate);
             Assert.Equal(new TimeSpan(9, 0, 0), booking.BookingServices[0].BookingServiceStartTime);
+
+            PickFirstFreeTime(session, session.Do("tap Close", "tap Your Bookings", "tap Rebook", "tap Next", "tap Next"));
+            session.Do("tap Confirm");
+            Assert.Equal(3, session.Store.Bookings.Count);
+            Assert.Equal(DateTime.Today.AddDays(-21), session.Store.Bookings.First(x => x.BookingId == 5002).BookingDate);
+            Assert.Equal("Blow Dry", session.Store.Bookings.Last().BookingServices.Single().ServiceName);
         }
 
         [Fact]

@@ -35,7 +35,6 @@ namespace NorraRia.Mobile.Classes
             {
                 clientSalon.LoggedIn = false;
                 clientSalon.Notifications.Clear();
-                clientSalon.Salon = null;
             }
         }
 
