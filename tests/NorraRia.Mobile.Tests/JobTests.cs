@@ -218,6 +218,18 @@ namespace NorraRia.Mobile.Tests
             Assert.Contains("A deposit of £5.60 is required", screen);
             Assert.Matches(@"web: http://127\.0\.0\.1:\d+/Home/MobileAppDeposit\?salonId=102&orderId=102-\d+&amount=560", screen);
 
+            var title = Regex.Match(screen, @"Deposit: \d:\d\d").Value;
+            var seconds = App.ConfirmationCountDownSeconds;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Assert.DoesNotContain(title, session.Do("wait"));
+            Assert.InRange(seconds - App.ConfirmationCountDownSeconds, 1, (int)clock.Elapsed.TotalSeconds + 1);
+            App.ConfirmationCountDownSeconds = 2;
+            screen = session.Do("wait");
+            Assert.Contains("==== Select Date ====", screen);
+            Assert.Empty(session.Store.Holds);
+
+            PickFirstFreeTime(session, screen);
+            Assert.Contains("A deposit of £5.60 is required", session.Do("tap Confirm"));
             new HttpClient().PostAsync(session.Url + "/stub/deposit-outcome?pay=true", null).Result.EnsureSuccessStatusCode();
             Assert.Contains("Thank you for your booking", session.Do("web 1"));
             var booking = session.Store.Bookings.Last();

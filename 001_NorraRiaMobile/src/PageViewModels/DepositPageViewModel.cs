@@ -30,6 +30,12 @@ namespace NorraRia.Mobile.PageViewModels
 
             Url = $"https://api2.bookingservice.example/Home/MobileAppDeposit?salonId={Salon.CustomerId}&orderId={_createBooking.OrderId}&amount={(int)(_createBooking.DepositAmount * 100)}".WithApiUrl();
 
+            // The countdown goes on from the seconds left; a new timer drops the earlier page's handler.
+            App.CountDownTimer?.Stop();
+            App.CountDownTimer = new System.Timers.Timer(1000);
+            App.CountDownTimer.Elapsed += OnTimedEvent;
+            App.CountDownTimer.Start();
+
             IsLoading = false;
         }
 
