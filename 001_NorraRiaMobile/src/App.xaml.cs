@@ -118,17 +118,24 @@ namespace NorraRia.Mobile
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
-                NotificationsTU notificationsTU = await ApiService.GetNotificationsAsync(CurrentLocalStorage.MobileNumber, customerId);
-                await Database.EnsuteNotificationsAsync(customerId, notificationsTU);
+                try
+                {
+                    NotificationsTU notificationsTU = await ApiService.GetNotificationsAsync(CurrentLocalStorage.MobileNumber, customerId);
+                    await Database.EnsuteNotificationsAsync(customerId, notificationsTU);
 
-                int badgeCount = await Database.CountNotReadNotificationsAsync(customerId);
-                if (badgeCount != 0)
-                {
-                    CrossBadge.Current.SetBadge(badgeCount);
+                    int badgeCount = await Database.CountNotReadNotificationsAsync(customerId);
+                    if (badgeCount != 0)
+                    {
+                        CrossBadge.Current.SetBadge(badgeCount);
+                    }
+                    else
+                    {
+                        CrossBadge.Current.ClearBadge();
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    CrossBadge.Current.ClearBadge();
+                    Console.WriteLine(ex);
                 }
             });
         }
@@ -234,7 +241,11 @@ namespace NorraRia.Mobile
                 Console.WriteLine(ex.ToString());
             }
 
-            return null;
+            // Without the salons the app can't go on, so it says why.
+            return new ContentPage
+            {
+                Content = new Label { Text = "We are very sorry but we are unable to communicate with the booking service. Please contact the salon directly" }
+            };
         }
 
         protected override void OnStart()

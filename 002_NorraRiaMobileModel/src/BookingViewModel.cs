@@ -265,8 +265,7 @@ namespace NorraRia.Mobile.Model
                 }
 
                 _isFirst = value;
-                // Only the top corners get rounded when set; clearing squares the bottom corners,
-                // not the top ones.
+                // Setting rounds the top corners; clearing squares them again.
                 if (value)
                 {
                     CornerRadiusTopLeft = 5;
@@ -274,8 +273,8 @@ namespace NorraRia.Mobile.Model
                 }
                 else
                 {
-                    CornerRadiusBottomRight = 0;
-                    CornerRadiusBottomLeft = 0;
+                    CornerRadiusTopRight = 0;
+                    CornerRadiusTopLeft = 0;
                 }
 
                 OnPropertyChanged(nameof(IsFirst));
@@ -293,18 +292,16 @@ namespace NorraRia.Mobile.Model
                 }
 
                 _isLast = value;
-                // Setting squares the top corners; clearing rounds the bottom right through the
-                // setter, while the bottom left is written to the field, so no change event is
-                // raised for it.
+                // Setting rounds the bottom corners; clearing squares them again.
                 if (value)
                 {
-                    CornerRadiusTopLeft = 0;
-                    CornerRadiusTopRight = 0;
+                    CornerRadiusBottomLeft = 5;
+                    CornerRadiusBottomRight = 5;
                 }
                 else
                 {
-                    CornerRadiusBottomRight = 5;
-                    _cornerRadiusBottomLeft = 5;
+                    CornerRadiusBottomRight = 0;
+                    CornerRadiusBottomLeft = 0;
                 }
 
                 OnPropertyChanged(nameof(IsLast));
@@ -416,10 +413,10 @@ namespace NorraRia.Mobile.Model
         }
 
         /// <summary>
-        /// Compares the date part against the current time, so a booking later today can count as
-        /// past once midnight has passed.
+        /// Compares the start, date and time, against the current time, so a booking later today
+        /// counts as future.
         /// </summary>
-        public bool IsFutureBooking => BookingDate >= DateTime.Now;
+        public bool IsFutureBooking => BookingDateTime >= DateTime.Now;
         public string Description
         {
             get

@@ -177,6 +177,7 @@ namespace NorraRia.Mobile.Model
 
                 OnPropertyChanged(nameof(HasServiceSelected));
                 OnPropertyChanged(nameof(ServicesSelected));
+                OnPropertyChanged(nameof(Summary));
                 // Forwards Selected under this category as sender so listeners above see the
                 // change.
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(e.PropertyName));

@@ -101,10 +101,9 @@ namespace NorraRia.Mobile.Model
         }
 
         /// <summary>
-        /// The default text is used whenever the service has follow-on services, even if a custom
-        /// message is set.
+        /// The default text is used only when no custom message is set.
         /// </summary>
-        public string FollowOnServiceMessage => string.IsNullOrEmpty(Service.FollowOnServiceMessage) || Service.HasFollowOnServices
+        public string FollowOnServiceMessage => string.IsNullOrEmpty(Service.FollowOnServiceMessage)
             ? "You must also select a follow on service"
             : Service.FollowOnServiceMessage;
 
@@ -330,6 +329,7 @@ namespace NorraRia.Mobile.Model
                 OnPropertyChanged(nameof(HasSelectedStylists));
                 OnPropertyChanged(nameof(StylistCount));
                 OnPropertyChanged(nameof(SelectedStylistCount));
+                OnPropertyChanged(nameof(Summary));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(e.PropertyName));
             }
         }

@@ -37,9 +37,6 @@ namespace NorraRia.Mobile.Model
                 _stylistServiceInformationTU.Selected = value;
                 OnPropertyChanged(nameof(Selected));
                 OnPropertyChanged(nameof(Color));
-                // Selected is raised a second time after Color, so listeners receive it twice per
-                // change.
-                OnPropertyChanged(nameof(Selected));
             }
         }
 

@@ -217,7 +217,7 @@ namespace NorraRia.Phone
                     text.AppendLine($"[{Number(button)}] ({Icons(button.Text)}){(button.IsEnabled ? "" : " disabled")}");
                     return;
                 case Entry entry:
-                    text.AppendLine($"[{Number(entry)}] <{entry.Placeholder}>: {entry.Text}");
+                    text.AppendLine($"[{Number(entry)}] <{entry.Placeholder}>: {entry.Text}{(entry.IsEnabled ? "" : " disabled")}");
                     return;
                 case Editor editor:
                     text.AppendLine($"[{Number(editor)}] <{editor.Placeholder}>: {editor.Text}");

@@ -19,9 +19,10 @@ namespace NorraRia.Mobile.Tests
 
         /// <summary>
         /// On the calendar, taps the first day that can be picked (in the next month where this one
-        /// has none left), then the first free time.
+        /// has none left), then the first free time, with the booking service lost in between when
+        /// asked.
         /// </summary>
-        private static string PickFirstFreeTime(Session session, string calendar)
+        private static string PickFirstFreeTime(Session session, string calendar, bool offline = false)
         {
             var day = Regex.Match(calendar, @"^\[(\d+)\] \(\d+\)$", RegexOptions.Multiline);
             if (!day.Success)
@@ -31,6 +32,8 @@ namespace NorraRia.Mobile.Tests
             }
 
             session.Do($"tap {day.Groups[1].Value}");
+            if (offline)
+                session.Offline();
             return session.Do("tap 1");
         }
 
@@ -45,6 +48,9 @@ namespace NorraRia.Mobile.Tests
 
             session.Store.Salons.RemoveAll(x => x.Id != 102);
             Assert.Contains("==== Norra Ria Harbour ====", session.Restart());
+
+            session.Offline();
+            Assert.Contains("unable to communicate with the booking service", session.Restart());
         }
 
         [Fact]
@@ -97,6 +103,11 @@ namespace NorraRia.Mobile.Tests
 
             session.Do("tap Register", "type 3 Eve", "type 4 Evans", "type 10 07700900009", "type 11 07700900009", "tap Register");
             Assert.Contains(session.Phone.Alerts, x => x.Contains("already registered"));
+
+            session.Offline();
+            screen = session.Do("back", "tap Register");
+            Assert.Contains("<Forename>", screen);
+            Assert.DoesNotContain("disabled", screen);
         }
 
         [Fact]
@@ -125,6 +136,10 @@ namespace NorraRia.Mobile.Tests
 
             session.Do("type 1 07999999999", "tap I've forgotten my PIN");
             Assert.Contains("[alert] Error: Your details could not be found, please try again", session.Phone.Alerts);
+
+            session.Offline();
+            session.Do("tap I've forgotten my PIN");
+            Assert.Contains(session.Phone.Alerts, x => x.StartsWith("[alert] Error: We are very sorry but we are unable to communicate"));
         }
 
         [Fact]
@@ -161,7 +176,10 @@ namespace NorraRia.Mobile.Tests
             session.LogIn();
             var screen = session.Do("tap Make Booking", "tap Colour", "tap Full Head Colour");
             Assert.Contains("toolbar: Next disabled", screen);
-            screen = session.Do("tap Cut and Finish", "tap Blow Dry");
+            screen = session.Do("tap Cut and Finish", "tap Gents Cut");
+            Assert.Contains("A colour is finished with a cut or a blow dry: please choose one.", screen);
+            Assert.Contains("toolbar: Next disabled", screen);
+            screen = session.Do("tap Gents Cut", "tap Blow Dry");
             Assert.Matches(@"toolbar: Next\r?\n", screen);
 
             screen = session.Do("tap Next", "tap Blow Dry", "tap Anna", "tap Full Head Colour", "tap 6", "tap Next");
@@ -179,6 +197,11 @@ namespace NorraRia.Mobile.Tests
             Assert.Equal(new[] { ("Blow Dry", 11), ("Full Head Colour", 12) }, booking.BookingServices.Select(x => (x.ServiceName, x.StylistId)));
 
             Assert.Contains("==== Norra Ria Central ====", session.Do("tap Close"));
+
+            var client = session.Store.Clients.First(x => x.ClientId == 1001);
+            client.HasHadColourService = false;
+            client.NextSkinTestWarning = DateTime.Today.AddDays(-1);
+            Assert.DoesNotContain("Colour", session.Do("tap Make Booking"));
         }
 
         [Fact]
@@ -195,6 +218,9 @@ namespace NorraRia.Mobile.Tests
             PickFirstFreeTime(session, session.Phone.Screen());
             Assert.Contains("==== Norra Ria Central ====", session.Do("tap Cancel"));
             Assert.Empty(session.Store.Holds);
+
+            Assert.Contains("==== Problem! ====", PickFirstFreeTime(session, session.Do(BlowDryWithAnna), offline: true));
+            Assert.Contains("==== Norra Ria Central ====", session.Do("tap Cancel"));
         }
 
         [Fact]
@@ -204,8 +230,15 @@ namespace NorraRia.Mobile.Tests
             session.LogIn();
             PickFirstFreeTime(session, session.Do(BlowDryWithAnna));
             App.ConfirmationCountDownSeconds = 2;
-            Assert.Contains("==== Select Date ====", session.Do("wait"));
+            var screen = session.Do("wait");
+            Assert.Contains("==== Select Date ====", screen);
             Assert.Empty(session.Store.Holds);
+
+            // The first month that spans six weeks shows its last day too.
+            var month = DateTime.Today.AddDays(1 - DateTime.Today.Day);
+            for (; (int) month.DayOfWeek + DateTime.DaysInMonth(month.Year, month.Month) <= 35; month = month.AddMonths(1))
+                screen = session.Do("tap 2");
+            Assert.Contains($"({DateTime.DaysInMonth(month.Year, month.Month)})", screen);
         }
 
         [Fact]
@@ -244,6 +277,19 @@ namespace NorraRia.Mobile.Tests
             session.LogIn();
             var screen = session.Do("tap Your Bookings");
             Assert.Matches(@"Blow Dry\s+with Ben\s+\[1\] \(Rebook\)\s+.*\s+10:00\s+Ladies Cut & Blow Dry\s+with Anna\s+\[2\] \(Cancel\)\s+\[3\] \(Reschedule\)", screen);
+
+            // A booking later today is still to come, so it is rescheduled, not rebooked.
+            var soon = DateTime.Now.AddHours(1);
+            var booking = session.Store.Bookings.First(x => x.BookingId == 5001);
+            booking.BookingDate = soon.Date;
+            booking.BookingServices[0].BookingServiceStartTime = soon.TimeOfDay;
+            session.Store.Salons.First(x => x.Id == 101).AllowOnlineBookingReschedulingUpToHoursBefore = 0;
+            Assert.Matches(@"Ladies Cut & Blow Dry\s+with Anna\s+\[\d\] \(Reschedule\)", session.Do("back", "tap Your Bookings"));
+
+            session.Offline();
+            screen = session.Do("back", "tap Your Bookings");
+            Assert.Contains("==== Your bookings ====", screen);
+            Assert.DoesNotContain("(loading)", screen);
         }
 
         [Fact]
@@ -251,7 +297,12 @@ namespace NorraRia.Mobile.Tests
         {
             using var session = new Session();
             session.LogIn();
-            var screen = session.Do("tap Your Bookings", "tap Cancel", "tap Confirm cancellation");
+            session.Do("tap Your Bookings", "tap Cancel");
+            session.Offline();
+            Assert.Contains("(Confirm cancellation)\n", session.Do("tap Confirm cancellation").Replace("\r", ""));
+
+            session.Offline(false);
+            var screen = session.Do("tap Confirm cancellation");
             Assert.Contains("==== Your bookings ====", screen);
             Assert.DoesNotContain("Ladies Cut & Blow Dry", screen);
             Assert.Equal(BookingRecord.Cancelled, session.Store.Bookings.First(x => x.BookingId == 5001).BookingStatusId);

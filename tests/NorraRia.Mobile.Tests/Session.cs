@@ -1,7 +1,10 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using NorraRia.BookingService;
 using NorraRia.Mobile;
+using NorraRia.Mobile.Services.Classes;
 
 namespace NorraRia.Mobile.Tests
 {
@@ -49,6 +52,20 @@ namespace NorraRia.Mobile.Tests
             foreach (var touch in touches)
                 screen = Phone.Do(touch);
             return screen;
+        }
+
+        /// <summary>
+        /// The phone loses the booking service, or finds it again: the app's calls go to a port of
+        /// this machine where nothing listens, or back to the stand-in.
+        /// </summary>
+        public void Offline(bool offline = true)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var nowhere = $"http://127.0.0.1:{((IPEndPoint) listener.LocalEndpoint).Port}";
+            listener.Stop();
+            Environment.SetEnvironmentVariable("NORRARIA_API_URL", offline ? nowhere : Url);
+            App.ApiService = new OnlineBookingService();
         }
 
         public string LogIn(string salon = "Norra Ria Central", string mobile = "07700900001", string pin = "1234") =>

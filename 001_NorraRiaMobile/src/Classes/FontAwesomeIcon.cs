@@ -23,7 +23,7 @@ namespace NorraRia.Mobile.Classes
 
         public FontAwesomeIcon()
         {
-            FontFamily = Typeface;
+            FontFamily = FontExtensions.GetFontawesomeFont();
         }
 
         /// <summary>

@@ -158,42 +158,50 @@ namespace NorraRia.Mobile.PageViewModels
             IsLoading = true;
 
 
-            await Task.Run(async () =>
+            try
             {
-
-                // Runs on a worker thread; every property update is marshalled back to the UI
-                // thread below.
-                var fetchedBookings = await App.ApiService.GetBookingsAsync(App.CurrentLocalStorage.MobileNumber, ClientId, Salon.CustomerId);
-
-                Device.BeginInvokeOnMainThread(() =>
+                await Task.Run(async () =>
                 {
-                    try
+
+                    // Runs on a worker thread; every property update is marshalled back to the UI
+                    // thread below.
+                    var fetchedBookings = await App.ApiService.GetBookingsAsync(App.CurrentLocalStorage.MobileNumber, ClientId, Salon.CustomerId);
+
+                    Device.BeginInvokeOnMainThread(() =>
                     {
+                        try
+                        {
 
-                        // The four allow settings are assigned before Bookings, so the refresh
-                        // that Bookings raises already sees the new values.
-                        AllowOnlineBookingCancellation = fetchedBookings.AllowOnlineBookingCancellation;
-                        AllowOnlineBookingCancellationUpToHoursBefore = fetchedBookings.AllowOnlineBookingCancellationUpToHoursBefore;
-                        AllowOnlineBookingRescheduling = fetchedBookings.AllowOnlineBookingRescheduling;
-                        AllowOnlineBookingReschedulingUpToHoursBefore = fetchedBookings.AllowOnlineBookingReschedulingUpToHoursBefore;
-                        Bookings = fetchedBookings.Bookings
-                            .Select(Build).ToList();
+                            // The four allow settings are assigned before Bookings, so the refresh
+                            // that Bookings raises already sees the new values.
+                            AllowOnlineBookingCancellation = fetchedBookings.AllowOnlineBookingCancellation;
+                            AllowOnlineBookingCancellationUpToHoursBefore = fetchedBookings.AllowOnlineBookingCancellationUpToHoursBefore;
+                            AllowOnlineBookingRescheduling = fetchedBookings.AllowOnlineBookingRescheduling;
+                            AllowOnlineBookingReschedulingUpToHoursBefore = fetchedBookings.AllowOnlineBookingReschedulingUpToHoursBefore;
+                            Bookings = fetchedBookings.Bookings
+                                .Select(Build).ToList();
 
-                    }
-                    catch (Exception ex)
-                    {
-                        Console.WriteLine(ex);
-                    }
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex);
+                        }
 
-                    // Runs even when the mapping throws, so the spinner clears after a bad
-                    // response.
-                    IsLoading = false;
+                        // Runs even when the mapping throws, so the spinner clears after a bad
+                        // response.
+                        IsLoading = false;
+                    });
+
+
+                    return true;
+
                 });
-
-
-                return true;
-
-            });
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+                IsLoading = false;
+            }
 
 
         }

@@ -100,34 +100,43 @@ namespace NorraRia.Mobile.PageViewModels
         public async void CancelBookingAsync()
         {
             IsLoading = true;
-            // If the API call throws, the navigation below never runs and IsLoading stays true.
-            await System.Threading.Tasks.Task.Run(async () =>
+            // If the API call throws, the navigation below never runs and the page stays open for
+            // another try.
+            try
             {
-                await App.ApiService.CancelBookingAsync(
-                    App.CurrentLocalStorage.MobileNumber,
-                    ClientId,
-                    Salon.CustomerId,
-                    BookingViewModel.BookingId);
-
-                Device.BeginInvokeOnMainThread(() =>
+                await System.Threading.Tasks.Task.Run(async () =>
                 {
-                    try
-                    {
-                        // The true argument is passed to PopToBookingsPage to control what happens
-                        // on return to the bookings list.
-                        ViewModelNavigation.PopToBookingsPage(true);
-                    }
-                    catch (Exception ex)
-                    {
-                        Console.WriteLine(ex);
-                    }
+                    await App.ApiService.CancelBookingAsync(
+                        App.CurrentLocalStorage.MobileNumber,
+                        ClientId,
+                        Salon.CustomerId,
+                        BookingViewModel.BookingId);
 
-                    IsLoading = false;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        try
+                        {
+                            // The true argument is passed to PopToBookingsPage to control what happens
+                            // on return to the bookings list.
+                            ViewModelNavigation.PopToBookingsPage(true);
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex);
+                        }
+
+                        IsLoading = false;
+                    });
+
+                    return true;
+
                 });
-
-                return true;
-
-            });
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+                IsLoading = false;
+            }
         }
 
         

@@ -134,11 +134,10 @@ namespace NorraRia.Mobile.PageViewModels
                          ((CompletedPage)Page).BookingToConfirm.Children.Clear();
                          ((CompletedPage)Page).BookingToConfirm.Children.Add(new AlternativeConfirmBooking(CreateBooking.BookingToConfirm));
                      }
-                 });
 
-                // Set from the worker thread, so it can run before the main-thread block above has
-                // shown the confirmation.
-                IsLoading = false;
+                     // Cleared once the confirmation is shown.
+                     IsLoading = false;
+                 });
 
                 return true;
 

@@ -377,11 +377,21 @@ namespace NorraRia.Mobile.PageViewModels
             {
                 CreateBooking.MakePendingBooking = true;
 
-                var confirmationResult = await App.ApiService.GetConfirmationAsync(App.CurrentLocalStorage.MobileNumber,
-                    CreateBooking);
+                // A request that fails, or brings back nothing, leaves no booking to confirm, which
+                // the page reports as a problem below.
+                CreateBookingTU confirmationResult = null;
+                try
+                {
+                    confirmationResult = await App.ApiService.GetConfirmationAsync(App.CurrentLocalStorage.MobileNumber,
+                        CreateBooking);
+                }
+                catch (Exception exception)
+                {
+                    Console.WriteLine(exception);
+                }
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    CreateBooking = confirmationResult;
+                    CreateBooking = confirmationResult ?? new CreateBookingTU();
                     CreateBooking.CalculateDeposits(SelectedServices);
 
                     OnPropertyChanged(nameof(TotalPrice));
@@ -411,9 +421,10 @@ namespace NorraRia.Mobile.PageViewModels
                         page.Message.Text = "Unfortunately, we encounter a problem. This maybe due to your choosen slot is no longer available."
                             + System.Environment.NewLine + System.Environment.NewLine + "Please return to the date selection page and try again";
                     }
+
+                    IsLoading = false;
+                    IsLoaded = true;
                 });
-                IsLoading = false;
-                IsLoaded = true;
                 return true;
             });
         }
@@ -427,7 +438,14 @@ namespace NorraRia.Mobile.PageViewModels
                 Page.ForceLayout();
                 CreateBooking.MakeBooking = false;
                 CreateBooking.MakePendingBooking = false;
-                await App.ApiService.GetAvailableAppointmentsAsync(App.CurrentLocalStorage.MobileNumber, CreateBooking);
+                try
+                {
+                    await App.ApiService.GetAvailableAppointmentsAsync(App.CurrentLocalStorage.MobileNumber, CreateBooking);
+                }
+                catch (Exception exception)
+                {
+                    Console.WriteLine(exception);
+                }
                 IsLoading = false;
                 IsLoaded = true;
             });

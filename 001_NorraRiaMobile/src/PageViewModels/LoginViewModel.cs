@@ -232,16 +232,25 @@ namespace NorraRia.Mobile.PageViewModels
             };
 
             string url = "https://api.bookingservice.example/api/CustomisedMobileClientLogin".WithApiUrl();
-            var content = await t.PostAsJsonAsync(url, t1).Result.Content.ReadAsStringAsync();
-            var response = JsonConvert.DeserializeObject<ClientLoginTU>(content);
-            
-            if (response.Status == ClientLoginTU.ClientLoginStatus.Success)
+            // An unreachable service, or a reply that is no ClientLoginTU, ends in the catch below.
+            try
             {
-                MessagingCenter.Send(this, "ProcessPinReminderResult", new[] { "Success", "You should receive your new PIn shortly" });
+                var content = await (await t.PostAsJsonAsync(url, t1)).Content.ReadAsStringAsync();
+                var response = JsonConvert.DeserializeObject<ClientLoginTU>(content);
+
+                if (response.Status == ClientLoginTU.ClientLoginStatus.Success)
+                {
+                    MessagingCenter.Send(this, "ProcessPinReminderResult", new[] { "Success", "You should receive your new PIn shortly" });
+                }
+                else
+                {
+                    MessagingCenter.Send(this, "ProcessPinReminderResult", new[] { "Error", "Your details could not be found, please try again" });
+                }
             }
-            else
+            catch (Exception exception)
             {
-                MessagingCenter.Send(this, "ProcessPinReminderResult", new[] { "Error", "Your details could not be found, please try again" });
+                Console.WriteLine(exception);
+                MessagingCenter.Send(this, "ProcessPinReminderResult", new[] { "Error", "We are very sorry but we are unable to communicate with the booking service. Please contact the salon directly" });
             }
 
             IsLoading = false;

@@ -35,6 +35,8 @@ namespace NorraRia.Mobile.PageViewModels
             this.Salon = salon;
             // Gives the form an object to bind to while the service call runs.
             RegisterTU = new RegisterTU();
+            // Enabled follows IsLoading, so it is raised whenever IsLoading is.
+            PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(IsLoading)) OnPropertyChanged(nameof(Enabled)); };
             GetRegistration();
         }
 
@@ -286,8 +288,7 @@ namespace NorraRia.Mobile.PageViewModels
             (_processRegisterCommand = new Command(HandleProcessRegister));
 
         /// <summary>
-        /// Not raised when IsLoading changes, so bindings read it only when the model is created or
-        /// all properties are raised.
+        /// Raised together with IsLoading, through the handler that the constructor attaches.
         /// </summary>
         public bool Enabled => !IsLoading;
 
@@ -470,8 +471,7 @@ namespace NorraRia.Mobile.PageViewModels
             }
 
 
-            // Cleared on every branch below, on success only after the pop is queued on the main
-            // thread.
+            // Cleared on the main thread on every branch below.
             IsLoading = true;
 
             await Task.Run(async () =>
@@ -491,10 +491,9 @@ namespace NorraRia.Mobile.PageViewModels
                     }
                     else
                     {
-                        // Set off the main thread, before the alert is queued.
-                        IsLoading = false;
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            IsLoading = false;
                             // The page listens for this message key; the payload is a title and a
                             // message.
                             MessagingCenter.Send(this, "ProcessRegisterResult", new[]
@@ -508,9 +507,9 @@ namespace NorraRia.Mobile.PageViewModels
                 else
                 {
                     // A null model means the service could not be reached.
-                    IsLoading = false;
                     Device.BeginInvokeOnMainThread(() =>
                     {
+                        IsLoading = false;
                         MessagingCenter.Send(this, "ProcessRegisterResult", new[]
                             {
                                 "Registration",
@@ -526,27 +525,34 @@ namespace NorraRia.Mobile.PageViewModels
         }
 
         /// <summary>
-        /// Async void: an exception thrown by the service call is not seen by any caller.
+        /// Async void: an exception thrown by the service call is caught here and leaves the empty
+        /// model in place.
         /// </summary>
         async void GetRegistration()
         {
             IsLoading = true;
-            await Task.Run(async () =>
+            try
             {
-                RegisterTU model = await App.ApiService.ReadyUpRegisterAsync(_salon.CustomerId);
-
-                Device.BeginInvokeOnMainThread(() =>
+                await Task.Run(async () =>
                 {
-                    // Assigning on the main thread raises RegisterTU, Genders and Honorifics for
-                    // the bindings.
-                    this.RegisterTU = model;
-                });
+                    RegisterTU model = await App.ApiService.ReadyUpRegisterAsync(_salon.CustomerId);
 
-                // Set from the worker thread, possibly before the queued RegisterTU assignment
-                // runs.
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        // Assigning on the main thread raises RegisterTU, Genders and Honorifics for
+                        // the bindings, before IsLoading clears.
+                        this.RegisterTU = model;
+                        IsLoading = false;
+                    });
+
+                    return true;
+                });
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
                 IsLoading = false;
-                return true;
-            });
+            }
         }
     }
 }

@@ -488,9 +488,8 @@ namespace NorraRia.Mobile.PageViewModels
                     {
                         ClientLoginTU = loginResult;
 
-                        // Only Success counts as logged in; a null result throws and is caught
-                        // below, leaving IsLoading true.
-                        IsLoggedIn = loginResult.Status == ClientLoginTU.ClientLoginStatus.Success;
+                        // Only Success counts as logged in; a null result counts as logged out.
+                        IsLoggedIn = loginResult?.Status == ClientLoginTU.ClientLoginStatus.Success;
                         IsLoading = false;
 
                         if (IsLoggedIn)
@@ -599,9 +598,13 @@ namespace NorraRia.Mobile.PageViewModels
 
         void HandleProcessLogout()
         {
-            // Clearing the stored PIN means the next LoginAsync stops at the empty PIN check.
+            // Clearing the stored PIN means the next LoginAsync stops at the empty PIN check. The
+            // client's login, unread count and badge go with it.
             App.CurrentLocalStorage.ClearPinForClientSalon(this.Salon.CustomerId);
             IsLoggedIn = false;
+            ClientLoginTU = null;
+            UnreadNotifications = 0;
+            Plugin.Badge.CrossBadge.Current.ClearBadge();
         }
 
         async void HandleRegisterPage()

@@ -62,12 +62,12 @@ namespace NorraRia.Mobile.PageViewModels
 
             _calendarDayViews = new List<CalendarDayControl>();
 
-            // This builds a fixed 7 by 5 grid of 35 cells, with columns as weekdays and rows as
-            // weeks. The same controls are reused for every month and are only updated, never
-            // recreated.
+            // This builds a fixed 7 by 6 grid of 42 cells, with columns as weekdays and rows as
+            // weeks, enough for a month that spans six weeks. The same controls are reused for
+            // every month and are only updated, never recreated.
             for (int col = 0; col < 7; col++)
             {
-                for (int row = 0; row < 5; row++)
+                for (int row = 0; row < 6; row++)
                 {
                     _calendarDayViews.Add(new CalendarDayControl(new CalendarDay(StartOfCalendar, SelectedDate, col,
                         row)));
@@ -94,7 +94,7 @@ namespace NorraRia.Mobile.PageViewModels
         /// </summary>
         public bool PreviousEnabled => _selectedDate > DateTime.Today && !IsLoading;
 
-        public bool NextEnabled => IsLoading;
+        public bool NextEnabled => !IsLoading;
 
         public List<CalendarDayControl> CalendarDayViews
         {
@@ -460,8 +460,7 @@ namespace NorraRia.Mobile.PageViewModels
             {
                 foreach (var info in service.StylistInformationViewModels)
                 {
-                    // Adding a null delegate to an event leaves its handlers unchanged.
-                    info.PropertyChanged += null;
+                    info.PropertyChanged -= service.StylistPropertyChanged;
                 }
             }
         }
@@ -554,7 +553,7 @@ namespace NorraRia.Mobile.PageViewModels
 
             if (page.DaysGrid.Children.Count > 0)
             {
-                // The 35 controls are removed and added back so the grid shows them again after
+                // The 42 controls are removed and added back so the grid shows them again after
                 // being hidden. The controls themselves are kept.
                 page.DaysGrid.Children.Clear();
             }
@@ -593,9 +592,19 @@ namespace NorraRia.Mobile.PageViewModels
                 Page.ForceLayout();
 
                 // The request is replaced by the server's reply. The reply carries
-                // DailyBookingSlots, with each date given as a URL-safe string.
-                CreateBooking = await App.ApiService.GetAvailableAppointmentsAsync(
-                    App.CurrentLocalStorage.MobileNumber, CreateBooking);
+                // DailyBookingSlots, with each date given as a URL-safe string. When the server
+                // can't be reached, the month stays without selectable days.
+                try
+                {
+                    CreateBooking = await App.ApiService.GetAvailableAppointmentsAsync(
+                        App.CurrentLocalStorage.MobileNumber, CreateBooking);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e);
+                    IsLoading = false;
+                    return;
+                }
 
                 if (CreateBooking.DailyBookingSlots != null)
                 {
@@ -603,7 +612,7 @@ namespace NorraRia.Mobile.PageViewModels
                     {
                         var day = dailyBookingSlot.Date.DateFromUrlSafeString();
 
-                        // Slot dates outside the 35 shown cells have no matching control and are
+                        // Slot dates outside the 42 shown cells have no matching control and are
                         // skipped.
                         var existingDay = CalendarDayViews.FirstOrDefault(x => x.CalendarDay.Date.Equals(day));
 

@@ -114,9 +114,7 @@ namespace NorraRia.Mobile.PageViewModels
                 // hides colour services unless another rule shows them.
                 if (!LastSkinTest.HasValue || !NextSkinTestWarning.HasValue) return false;
                 var today = DateTime.Today;
-                // Any test before today is treated as valid regardless of the warning date; a test
-                // dated today or later falls through to the warning check.
-                if (LastSkinTest < today) return true;
+                // Whenever the test was taken, it stays valid only until its warning date.
                 return NextSkinTestWarning != null && today < NextSkinTestWarning;
             }
         }
@@ -146,7 +144,7 @@ namespace NorraRia.Mobile.PageViewModels
 
         public int AvailableServiceCount => ServiceCategoryViewModels.Sum(x => x.ServiceViewModels.Count);
 
-        public bool SalonOffersColourService => ServiceCategoryViewModels.Count(x => x.IsCutServiceCategory) > 0;
+        public bool SalonOffersColourService => ServiceCategoryViewModels.Count(x => x.IsColourServiceCategory) > 0;
 
         public DateTime? LastSkinTest
         {
@@ -388,7 +386,7 @@ namespace NorraRia.Mobile.PageViewModels
 
         /// <summary>
         /// async void: the caller cannot await loading or observe its exceptions; completion is
-        /// signalled through IsLoaded and IsLoading.
+        /// signalled through IsLoaded and IsLoading, and a failed request only clears IsLoading.
         /// </summary>
         public async void LoadAsync()
         {
@@ -396,117 +394,125 @@ namespace NorraRia.Mobile.PageViewModels
             // The client-salon record must exist before the request, as its SalonClientId is sent
             // to the API.
             var clientSalon = App.CurrentLocalStorage.EnsureClientSalon(_salon.CustomerId);
-            await Task.Run(async () =>
+            try
             {
-                var availableServices = await App.ApiService.GetAvailableServicesAsync(
-                    App.CurrentLocalStorage.MobileNumber, clientSalon.SalonClientId, Salon.CustomerId,
-                    ExistingBooking?.BookingId);
-
-                // App-wide flags are set before the category view models are built, because they
-                // read App.ShowPrices.
-                App.SetShowPrices(availableServices.ShowPrices);
-                App.SetForceOnlineBookingDeposits(availableServices.ForceOnlineBookingDeposits);
-                App.SetPreviousCompletedBookingCount(availableServices.PreviousCompletedBookingCount);
-                // These are assigned off the main thread; their change notifications are raised
-                // from the background task.
-                LastSkinTest = availableServices.LastSkinTest;
-                NextSkinTestWarning = availableServices.NextSkinTestWarning;
-                HasHadColourService = availableServices.HasHadColourService;
-                StylistDetailViewModels = (from stylist in availableServices.Stylists
-                                           orderby stylist.DiaryPosition
-                                           select new StylistDetailViewModel(stylist)).ToList();
-                // The repository is cleared so view models from a previous load are not reused for
-                // this salon.
-                ServiceViewModelRepository.Clear();
-                var serviceCategoryViewModels = (from serviceCategory in
-                    availableServices.ServiceCategories.OrderBy(x => x.OnlineBookingOrder)
-                                                 select new ServiceCategoryViewModel(serviceCategory,
-                                                     App.ShowPrices,
-                                                     StylistDetailViewModels)).ToList();
-
-                ServiceCategoryViewModels = serviceCategoryViewModels;
-
-                // Selection and event wiring change bound properties, so they run on the UI
-                // thread.
-                Device.BeginInvokeOnMainThread(() =>
+                await Task.Run(async () =>
                 {
-                    try
+                    var availableServices = await App.ApiService.GetAvailableServicesAsync(
+                        App.CurrentLocalStorage.MobileNumber, clientSalon.SalonClientId, Salon.CustomerId,
+                        ExistingBooking?.BookingId);
+
+                    // App-wide flags are set before the category view models are built, because they
+                    // read App.ShowPrices.
+                    App.SetShowPrices(availableServices.ShowPrices);
+                    App.SetForceOnlineBookingDeposits(availableServices.ForceOnlineBookingDeposits);
+                    App.SetPreviousCompletedBookingCount(availableServices.PreviousCompletedBookingCount);
+                    // These are assigned off the main thread; their change notifications are raised
+                    // from the background task.
+                    LastSkinTest = availableServices.LastSkinTest;
+                    NextSkinTestWarning = availableServices.NextSkinTestWarning;
+                    HasHadColourService = availableServices.HasHadColourService;
+                    StylistDetailViewModels = (from stylist in availableServices.Stylists
+                                               orderby stylist.DiaryPosition
+                                               select new StylistDetailViewModel(stylist)).ToList();
+                    // The repository is cleared so view models from a previous load are not reused for
+                    // this salon.
+                    ServiceViewModelRepository.Clear();
+                    var serviceCategoryViewModels = (from serviceCategory in
+                        availableServices.ServiceCategories.OrderBy(x => x.OnlineBookingOrder)
+                                                     select new ServiceCategoryViewModel(serviceCategory,
+                                                         App.ShowPrices,
+                                                         StylistDetailViewModels)).ToList();
+
+                    ServiceCategoryViewModels = serviceCategoryViewModels;
+
+                    // Selection and event wiring change bound properties, so they run on the UI
+                    // thread.
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        //Add any existing booking services
-                        if (availableServices.ExistingBooking != null)
+                        try
                         {
-                            // Each service of the existing booking is re-selected by id; a service
-                            // or stylist no longer offered online produces a message for the
-                            // client instead.
-                            foreach (var service in availableServices.ExistingBooking.BookingServices.ToList()
-                            )
+                            //Add any existing booking services
+                            if (availableServices.ExistingBooking != null)
                             {
-                                // Only visible categories are searched, so a colour service hidden
-                                // by the skin-test rule is reported as unavailable.
-                                var existingService = ServiceCategoryViewModels.SelectMany(x =>
-                                        x.ServiceViewModels.Where(y => y.ServiceId.Equals(service.ServiceId)))
-                                    .FirstOrDefault();
-                                if (existingService == null)
+                                // Each service of the existing booking is re-selected by id; a service
+                                // or stylist no longer offered online produces a message for the
+                                // client instead.
+                                foreach (var service in availableServices.ExistingBooking.BookingServices.ToList()
+                                )
                                 {
-                                    MessagingCenter.Send(this,
-                                        $"The service '{service.ServiceName}' is not available for booking online. Please call the Salon.");
-                                }
-                                else
-                                {
-                                    // Selection is set before handlers are attached below, so
-                                    // re-selecting here does not run the follow-on checks or
-                                    // update CanGoNext.
-                                    existingService.Selected = true;
-                                    var stylist =
-                                        existingService.StylistInformationViewModels.FirstOrDefault(
-                                            x => x.StylistId.Equals(service.StylistId));
-                                    if (stylist == null)
+                                    // Only visible categories are searched, so a colour service hidden
+                                    // by the skin-test rule is reported as unavailable.
+                                    var existingService = ServiceCategoryViewModels.SelectMany(x =>
+                                            x.ServiceViewModels.Where(y => y.ServiceId.Equals(service.ServiceId)))
+                                        .FirstOrDefault();
+                                    if (existingService == null)
+                                    {
                                         MessagingCenter.Send(this,
-                                            $"{service.StylistName} is no longer available for booking online. Please call the Salon.");
-                                    else stylist.Selected = true;
+                                            $"The service '{service.ServiceName}' is not available for booking online. Please call the Salon.");
+                                    }
+                                    else
+                                    {
+                                        // Selection is set before handlers are attached below, so
+                                        // re-selecting here does not run the follow-on checks or
+                                        // update CanGoNext.
+                                        existingService.Selected = true;
+                                        var stylist =
+                                            existingService.StylistInformationViewModels.FirstOrDefault(
+                                                x => x.StylistId.Equals(service.StylistId));
+                                        if (stylist == null)
+                                            MessagingCenter.Send(this,
+                                                $"{service.StylistName} is no longer available for booking online. Please call the Salon.");
+                                        else stylist.Selected = true;
+                                    }
                                 }
                             }
-                        }
 
-                        // A single category is expanded automatically so its services are shown
-                        // without a tap.
-                        var justOneCategory = ServiceCategoryViewModels.Count == 1;
-                        foreach (var serviceCategory in ServiceCategoryViewModels)
-                        {
-                            if (justOneCategory)
-                                serviceCategory.Expanded = true;
-                            // Handlers are attached to the visible categories only; hidden colour
-                            // categories never update CanGoNext.
-                            serviceCategory.PropertyChanged += ServiceCategoryPropertyChanged;
-                            foreach (var service in serviceCategory.ServiceViewModels)
+                            // A single category is expanded automatically so its services are shown
+                            // without a tap.
+                            var justOneCategory = ServiceCategoryViewModels.Count == 1;
+                            foreach (var serviceCategory in ServiceCategoryViewModels)
                             {
-                                service.PropertyChanged +=
-                                    serviceCategory.ServicePropertyChanged;
-                                service.PropertyChanged += ServiceCategoryPropertyChanged;
-                                foreach (var stylist in service.StylistInformationViewModels)
+                                if (justOneCategory)
+                                    serviceCategory.Expanded = true;
+                                // Handlers are attached to the visible categories only; hidden colour
+                                // categories never update CanGoNext.
+                                serviceCategory.PropertyChanged += ServiceCategoryPropertyChanged;
+                                foreach (var service in serviceCategory.ServiceViewModels)
                                 {
-                                    stylist.PropertyChanged +=
-                                        service.StylistPropertyChanged;
+                                    service.PropertyChanged +=
+                                        serviceCategory.ServicePropertyChanged;
+                                    service.PropertyChanged += ServiceCategoryPropertyChanged;
+                                    foreach (var stylist in service.StylistInformationViewModels)
+                                    {
+                                        stylist.PropertyChanged +=
+                                            service.StylistPropertyChanged;
+                                    }
                                 }
+
+                                serviceCategory
+                                    .RaiseAllProperties();
                             }
-
-                            serviceCategory
-                                .RaiseAllProperties();
                         }
-                    }
-                    catch (Exception e)
-                    {
-                        Console.WriteLine(e.ToString());
-                    }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine(e.ToString());
+                        }
 
-                    // Runs even if wiring failed, so the page always leaves the loading state.
-                    RaiseAllProperties();
-                    IsLoaded = true;
-                    IsLoading = false;
+                        // Runs even if wiring failed, so the page always leaves the loading state.
+                        RaiseAllProperties();
+                        IsLoaded = true;
+                        IsLoading = false;
+                    });
+
+                    return true;
                 });
-
-                return true;
-            });
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.ToString());
+                IsLoading = false;
+            }
         }
 
         public async void HandleSelectStylistPage()
@@ -526,9 +532,9 @@ namespace NorraRia.Mobile.PageViewModels
         private void ToggleFollowUpWarnings()
         {
             // With nothing selected, or no forcing colour service selected without another
-            // service, all warnings are cleared, even when a service is missing its own follow-on.
+            // service and every follow-on in place, all warnings are cleared.
             if (ServiceCategoryViewModels.Count(x => x.HasServiceSelected) <= 0 ||
-                !ColourServiceIsSelectedAndNeedsFollowOnService)
+                !ColourServiceIsSelectedAndNeedsFollowOnService && FollowOnServicesAreSelectedCorrectly)
             {
                 foreach (var service in SelectedServices)
                     service.ShowFollowOnServiceMessage = false;

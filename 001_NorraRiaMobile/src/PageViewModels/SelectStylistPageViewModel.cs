@@ -315,8 +315,8 @@ namespace NorraRia.Mobile.PageViewModels
 
                     _serviceCategoryViewModels = value;
                     OnPropertyChanged(nameof(ServiceCategoryViewModels));
-                    // Only services selected at the moment of assignment get the handler, so a
-                    // service selected later does not trigger StylistPropertyChanged.
+                    // Every service of the categories gets the handler, so a service selected
+                    // later also triggers StylistPropertyChanged.
                     HookupEvents();
                 }
                 catch (Exception exception)
@@ -332,8 +332,8 @@ namespace NorraRia.Mobile.PageViewModels
         /// </summary>
         void HookupEvents()
         {
-            var selectedServices = SelectedServices;
-            foreach (var ServiceViewModel in selectedServices)
+            var services = ServiceCategoryViewModels.SelectMany(x => x.ServiceViewModels);
+            foreach (var ServiceViewModel in services)
             {
                 ServiceViewModel.PropertyChanged += StylistPropertyChanged;
             }
@@ -383,10 +383,12 @@ namespace NorraRia.Mobile.PageViewModels
 
         /// <summary>
         /// Runs the same check as StylistPropertyCheck on any property change of a hooked service,
-        /// whatever property changed.
+        /// whatever property changed; with no service selected any more, CanGoNext is false.
         /// </summary>
         void StylistPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (SelectedServices.Count == 0)
+                CanGoNext = false;
             foreach (var ServiceViewModel in SelectedServices)
             {
                 if (ServiceViewModel.StylistInformationViewModels.Count(x => x.Selected) == 0)
@@ -402,14 +404,13 @@ namespace NorraRia.Mobile.PageViewModels
         }
 
         /// <summary>
-        /// PushAsync is not awaited, so IsLoaded and IsLoading are reset as soon as the push starts
-        /// rather than when it finishes.
+        /// IsLoaded and IsLoading are reset once the push has finished.
         /// </summary>
-        void HandleSelectDatePage()
+        async void HandleSelectDatePage()
         {
             IsLoaded = false;
             IsLoading = true;
-            ViewModelNavigation.PushAsync(new SelectDatePageViewModel(Salon, _clientId, SelectedServices,
+            await ViewModelNavigation.PushAsync(new SelectDatePageViewModel(Salon, _clientId, SelectedServices,
                 StylistDetailViewModels, ExistingBooking, _rebooking, _rescheduling));
             IsLoaded = true;
             IsLoading = false;

@@ -59,7 +59,7 @@ namespace NorraRia.Mobile.Model.TransmissionUnits
             get
             {
                 var booking = BookingToConfirm;
-                return booking?.BookingServices.Sum(x => x.Deposit) ?? decimal.Zero;
+                return booking?.BookingServices?.Sum(x => x.Deposit) ?? decimal.Zero;
             }
         }
 

@@ -89,14 +89,12 @@ namespace NorraRia.Mobile.Views.Controls
                 TextColor = ColourExtensions.LightTextColour
             };
 
-            // The label is decided from BookingDate, the date part, not BookingDateTime. For
-            // example, with a limit of 24 hours and a booking on the 10th, the text reads "Rebook"
-            // from midnight on the 11th onward, even though the buttons below use the exact start
-            // time.
+            // The label follows the action that the button takes: a booking that has not started
+            // yet is rescheduled, any other is rebooked.
             ActionButton = new Button
             {
                 FontFamily = FontExtensions.GetMontserratRegularFont(),
-                Text = ViewModel.BookingDate.AddHours(allowOnlineBookingReschedulingUpToHoursBefore) < DateTime.Now ? "Rebook" : "Reschedule",
+                Text = ViewModel.IsFutureBooking ? "Reschedule" : "Rebook",
                 TextColor = Color.White,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 FontAttributes = FontAttributes.Bold,

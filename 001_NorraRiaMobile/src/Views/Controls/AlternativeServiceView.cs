@@ -307,13 +307,13 @@ namespace NorraRia.Mobile.Views.Controls
         /// source.
         /// </summary>
         public static readonly BindableProperty BorderColourProperty =
-            BindableProperty.Create("BorderColour", typeof(Color), typeof(AlternativeBookingView),
+            BindableProperty.Create("BorderColour", typeof(Color), typeof(AlternativeServiceView),
                 ColourExtensions.LightTextColour, defaultBindingMode: BindingMode.TwoWay,
                 propertyChanged: BorderColourPropertyChanged);
 
         private static void BorderColourPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            ((AlternativeBookingView)bindable).ActionButton.BorderColor = (Color)newvalue;
+            ((AlternativeServiceView)bindable).BorderColour = (Color)newvalue;
         }
     }
 }

@@ -8,7 +8,7 @@ namespace NorraRia.Mobile.Views.Controls
 {
     public class AlternativeStylistView : ContentView
     {
-        public static readonly BindableProperty BorderColourProperty = BindableProperty.Create(nameof(BorderColour), typeof(Color), typeof(AlternativeBookingView),
+        public static readonly BindableProperty BorderColourProperty = BindableProperty.Create(nameof(BorderColour), typeof(Color), typeof(AlternativeStylistView),
             ColourExtensions.LightTextColour, BindingMode.TwoWay, null, BorderColourPropertyChanged);
 
         private Color BorderColour;
@@ -177,8 +177,8 @@ namespace NorraRia.Mobile.Views.Controls
 
         private static void BorderColourPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
-            var control = (AlternativeBookingView)bindable;
-            control.ActionButton.BorderColor = (Color) newvalue;
+            var control = (AlternativeStylistView)bindable;
+            control.BorderColour = (Color) newvalue;
         }
 
 

@@ -102,7 +102,7 @@ namespace NorraRia.Mobile.Views.Controls
         private string _salonNumber;
         private string _website;
         /// <summary>
-        /// These plain fields match the binding paths the hours labels use.
+        /// These plain fields match the binding paths of the panel's day properties.
         /// </summary>
         public string FridayOpeningTimes;
         public string MondayOpeningTimes;
@@ -209,9 +209,9 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            // Every hours label is bound the same way, with the day's property on the label taking
-            // the same-named path from the label's binding context.
-            _sundayHours.SetBinding(InfoPanel.SundayProperty, "SundayOpeningTimes");
+            // Every day's property is bound the same way on the panel, taking the same-named path
+            // from the panel's binding context; its change handler fills the hours label.
+            this.SetBinding(SundayProperty, "SundayOpeningTimes");
 
             // Children.Add takes the column first, then the row.
             openingTimesGrid.Children.Add(sundayHeading, 0, 0);
@@ -233,7 +233,7 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            _mondayHours.SetBinding(MondayProperty, "MondayOpeningTimes");
+            this.SetBinding(MondayProperty, "MondayOpeningTimes");
             openingTimesGrid.Children.Add(mondayHeading, 0, 1);
             openingTimesGrid.Children.Add(_mondayHours, 1, 1);
 
@@ -253,7 +253,7 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            _tuesdayHours.SetBinding(TuesdayProperty, "TuesdayOpeningTimes");
+            this.SetBinding(TuesdayProperty, "TuesdayOpeningTimes");
 
             openingTimesGrid.Children.Add(tuesdayHeading, 0, 2);
             openingTimesGrid.Children.Add(_tuesdayHours, 1, 2);
@@ -274,7 +274,7 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            _wednesdayHours.SetBinding(WednesdayProperty, "WednesdayOpeningTimes");
+            this.SetBinding(WednesdayProperty, "WednesdayOpeningTimes");
 
             openingTimesGrid.Children.Add(wednesdayHeading, 0, 3);
             openingTimesGrid.Children.Add(_wednesdayHours, 1, 3);
@@ -295,7 +295,7 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            _thursdayHours.SetBinding(ThursdayProperty, "ThursdayOpeningTimes");
+            this.SetBinding(ThursdayProperty, "ThursdayOpeningTimes");
 
             openingTimesGrid.Children.Add(thursdayHeading, 0, 4);
             openingTimesGrid.Children.Add(_thursdayHours, 1, 4);
@@ -316,7 +316,7 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            _fridayHours.SetBinding(FridayProperty, "FridayOpeningTimes");
+            this.SetBinding(FridayProperty, "FridayOpeningTimes");
 
             openingTimesGrid.Children.Add(fridayHeading, 0, 5);
             openingTimesGrid.Children.Add(_fridayHours, 1, 5);
@@ -337,7 +337,7 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.OpeningHoursColour
             };
-            _saturdaydayHours.SetBinding(SaturdayProperty, "SaturdayOpeningTimes");
+            this.SetBinding(SaturdayProperty, "SaturdayOpeningTimes");
 
             openingTimesGrid.Children.Add(saturdayHeading, 0, 6);
             openingTimesGrid.Children.Add(_saturdaydayHours, 1, 6);
@@ -350,7 +350,7 @@ namespace NorraRia.Mobile.Views.Controls
                 TextColor = ColourExtensions.TextColour
             };
 
-            _aboutLabel.SetBinding(AboutTextProperty, "_aboutText");
+            this.SetBinding(AboutTextProperty, "_aboutText");
             // Visibility comes from the binding context's HasAbout. A null AboutText also hides
             // the label directly.
             _aboutLabel.SetBinding(IsVisibleProperty, "HasAbout");
@@ -416,6 +416,7 @@ namespace NorraRia.Mobile.Views.Controls
         private static void AboutTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var ucInfoPanel = (InfoPanel) bindable;
+            ucInfoPanel._aboutText = (string) newValue;
 
             // A null value only hides the label and leaves its previous text in place. A non-null
             // value sets the text but does not make the label visible again. Visibility otherwise

@@ -15,7 +15,11 @@ namespace NorraRia.Mobile.Views.Controls
 
         private Label _bindableLabel { get; }
 
-        public string TitleText { get; set; }
+        public string TitleText
+        {
+            get => (string) GetValue(TitleTextProperty);
+            set => SetValue(TitleTextProperty, value);
+        }
 
         public ICommand Tap { get; set; }
 
@@ -113,9 +117,9 @@ namespace NorraRia.Mobile.Views.Controls
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 TextColor = ColourExtensions.TextColour,
             };
-            // The binding source is this label's own binding context, so TitleText is resolved
-            // against whatever context the label inherits.
-            _bindableLabel.SetBinding(TitleTextProperty, nameof(TitleText));
+            // The binding source is this row's own binding context, so TitleText is resolved
+            // against whatever context the row inherits.
+            this.SetBinding(TitleTextProperty, nameof(TitleText));
 
             grid.Children.Add(_bindableLabel, 1, 1);
 
@@ -141,12 +145,8 @@ namespace NorraRia.Mobile.Views.Controls
         {
             var label = (InfoPaneltem)bindable;
 
-            // Hiding is one-way: a later non-null value sets the text again but never sets
-            // IsVisible back to true.
-            if (newValue == null)
-            {
-                label.IsVisible = false;
-            }
+            // A null value hides the row and a later non-null value shows it again.
+            label.IsVisible = newValue != null;
 
             label._bindableLabel.Text = newValue == null ? "Missing info" : newValue.ToString();
 

@@ -15,7 +15,11 @@ namespace NorraRia.Mobile.Views.Controls
 
         private Label _bindableLabel { get; }
 
-        public string TitleText { get; set; }
+        public string TitleText
+        {
+            get => (string) GetValue(WarningTextProperty);
+            set => SetValue(WarningTextProperty, value);
+        }
 
 
      
@@ -57,9 +61,9 @@ namespace NorraRia.Mobile.Views.Controls
                 Text = text
             };
 
-            // This binding can replace the constructor text once the label's binding context
+            // This binding can replace the constructor text once the warning's binding context
             // provides TitleText.
-            _bindableLabel.SetBinding(WarningTextProperty, nameof(TitleText));
+            this.SetBinding(WarningTextProperty, nameof(TitleText));
 
             var frame = new Frame
             {

@@ -17,10 +17,10 @@ namespace NorraRia.Mobile.Views.Pages
     {
         private readonly StackLayout _stackLayout;
         /// <summary>
-        /// Registered with InfoPanel as the owner type, but the handler casts the bindable to
-        /// BookingsPage, so only a BookingsPage may carry this property.
+        /// The handler casts the bindable to BookingsPage, so only a BookingsPage may carry this
+        /// property.
         /// </summary>
-        public static readonly BindableProperty BookingsProperty = BindableProperty.Create("Bookings", typeof(List<BookingViewModel>), typeof(InfoPanel), default(List<BookingViewModel>), BindingMode.TwoWay, propertyChanged: BookingsPropertyChanged);
+        public static readonly BindableProperty BookingsProperty = BindableProperty.Create("Bookings", typeof(List<BookingViewModel>), typeof(BookingsPage), default(List<BookingViewModel>), BindingMode.TwoWay, propertyChanged: BookingsPropertyChanged);
 
         /// <summary>
         /// Any new Bookings list from the view model rebuilds the visible rows.

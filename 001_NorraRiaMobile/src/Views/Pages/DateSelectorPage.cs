@@ -15,7 +15,7 @@ namespace NorraRia.Mobile.Views.Pages
 {
 	/// <summary>
 	/// Ties this page to SelectDatePageViewModel, which the bindings below expect as BindingContext
-	/// ("IsLoading", "PreviousEnabled", MonthAndYear, ReturnToMainPageCommand).
+	/// ("IsLoading", "PreviousEnabled", "NextEnabled", MonthAndYear, ReturnToMainPageCommand).
 	/// </summary>
 	[RegisterViewModel(typeof(SelectDatePageViewModel))]
 	public class DateSelectorPage : BasePage
@@ -59,7 +59,7 @@ namespace NorraRia.Mobile.Views.Pages
                     }
             };
 
-            // Five rows of 60 give 5 × 60 = 300, which matches HeightRequest here and on
+            // Six rows of 60 give 6 × 60 = 360, which matches HeightRequest here and on
             // stackWithSpacing. Changing the row count or height means changing both.
             DaysGrid = new Grid
             {
@@ -68,7 +68,7 @@ namespace NorraRia.Mobile.Views.Pages
                 Padding = new Thickness(0, 0, 0, 0),
                 Margin = new Thickness(0, 0, 0, 0),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
-                HeightRequest = 300,
+                HeightRequest = 360,
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 ColumnDefinitions = new ColumnDefinitionCollection
                     {
@@ -82,6 +82,7 @@ namespace NorraRia.Mobile.Views.Pages
                     },
                 RowDefinitions = new RowDefinitionCollection
                     {
+                        new RowDefinition {Height=60},
                         new RowDefinition {Height=60},
                         new RowDefinition {Height=60},
                         new RowDefinition {Height=60},
@@ -100,7 +101,7 @@ namespace NorraRia.Mobile.Views.Pages
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(0, 0, 0, 0),
                 Padding = new Thickness(0, 0, 0, 0),
-                HeightRequest = 300,
+                HeightRequest = 360,
                 Spacing = 0
             };
             stackWithSpacing.Children.Add(DaysGrid);
@@ -156,7 +157,7 @@ namespace NorraRia.Mobile.Views.Pages
 				Padding = new Thickness(3, 3, 3, 3),
                 HeightRequest = Device.RuntimePlatform == Device.Android ? 45 : 30
             };
-            NextBtn.SetBinding(IsEnabledProperty, "IsLoading");
+            NextBtn.SetBinding(IsEnabledProperty, "NextEnabled");
 			NextBtn.Clicked += NextClicked;
 
             var lblMonth = new Label
@@ -257,7 +258,6 @@ namespace NorraRia.Mobile.Views.Pages
 			stackWithButtons.Children.Add(grid);
 
             gridWithSpacing.Children.Add(stackWithButtons, 0, 0);
-            gridWithSpacing.Children.Add(stackWithButtons, 0, 0);
 			gridWithSpacing.Children.Add(stackWithSpacing, 0, 1);
 
             var btnCancel = GetCancelButton(ColourExtensions.Red, "Cancel");
@@ -345,8 +345,8 @@ namespace NorraRia.Mobile.Views.Pages
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // Any exception here is written to the console and swallowed, so the page stays open
-            // with whatever state it reached.
+            // Any exception here is written to the console and swallowed, and loading is cleared,
+            // so the page stays open with whatever state it reached.
             try
             {
                 // The countdown timer is stopped whenever this page shows, and again when it
@@ -380,6 +380,7 @@ namespace NorraRia.Mobile.Views.Pages
             catch (Exception e)
             {
                 System.Console.WriteLine(e);
+                ViewModel.IsLoading = false;
             }
 		}
 

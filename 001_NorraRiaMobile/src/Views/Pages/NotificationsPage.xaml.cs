@@ -80,7 +80,7 @@ namespace NorraRia.Mobile.Views.Pages
             BindableProperty.Create(
                 "Notifications", 
                 typeof(List<Notification>), 
-                typeof(InfoPanel),
+                typeof(NotificationsPage),
                 null,
                 BindingMode.TwoWay,
                 propertyChanged: NotificationsPropertyChanged);

@@ -344,12 +344,6 @@ namespace NorraRia.Mobile.Views.Pages
             #endregion
 
             this.Content = frame;
-
-            // The subscription is keyed on this page instance and the message name; values[0] is
-            // shown as the alert title and values[1] as its message, so the sender must publish at
-            // least two strings. Nothing here unsubscribes, so the handler stays registered for as
-            // long as MessagingCenter holds this page.
-            MessagingCenter.Subscribe<RegisterPageViewModel, string[]>(this, "ProcessRegisterResult", (sender, values) =>{ DisplayAlert(values[0], values[1], "Ok"); });
         }
 
         private RegisterPageViewModel ViewModel => BindingContext as RegisterPageViewModel;
@@ -365,6 +359,18 @@ namespace NorraRia.Mobile.Views.Pages
             // The confirmation field must use the same keyboard as MobileNumber, because both hold
             // the same value and their placeholders come from the view model in the same way.
             ConfirmMobileNumber.Keyboard = ViewModel.IsMobileOnly ? Keyboard.Numeric : Keyboard.Text;
+
+            // The subscription is keyed on this page instance and the message name; values[0] is
+            // shown as the alert title and values[1] as its message, so the sender must publish at
+            // least two strings. It lasts while the page is shown, so a page that has gone shows
+            // no alert.
+            MessagingCenter.Subscribe<RegisterPageViewModel, string[]>(this, "ProcessRegisterResult", (sender, values) =>{ DisplayAlert(values[0], values[1], "Ok"); });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<RegisterPageViewModel, string[]>(this, "ProcessRegisterResult");
         }
     }
 }

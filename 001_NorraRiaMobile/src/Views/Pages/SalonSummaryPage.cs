@@ -313,7 +313,7 @@ namespace NorraRia.Mobile.Views.Pages
 		}
 
 		SalonSummaryViewModel ViewModel => BindingContext as SalonSummaryViewModel;
-		protected override void OnAppearing()
+		protected override async void OnAppearing()
 		{
 			base.OnAppearing();
 
@@ -321,9 +321,9 @@ namespace NorraRia.Mobile.Views.Pages
 			// any exception it raises is not observed here.
 			ViewModel.LoginAsync();
 
-			// Blocking on .Result holds the UI thread until the database answers. ViewModel and
-			// its Salon must already be set, or this throws.
-			ViewModel.UnreadNotifications = App.Database.CountNotReadNotificationsAsync(ViewModel.Salon.CustomerId).Result;
+			// Awaited, so the UI thread is free until the database answers. ViewModel and its
+			// Salon must already be set, or this throws.
+			ViewModel.UnreadNotifications = await App.Database.CountNotReadNotificationsAsync(ViewModel.Salon.CustomerId);
 		}
 
 		protected override void OnDisappearing()
