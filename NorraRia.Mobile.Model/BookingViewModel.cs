@@ -382,10 +382,10 @@ namespace NorraRia.Mobile.Model
                 var bookingDate = BookingDate;
 
                 // Throws if BookingServices is null; an empty list leaves BookingDate as is.
-                var firstOrDefault = BookingServices.OrderBy(x => x.BookingServiceStartTime).FirstOrDefault();
-                if (firstOrDefault != null)
+                var firstService = BookingServices.OrderBy(x => x.BookingServiceStartTime).FirstOrDefault();
+                if (firstService != null)
                 {
-                    bookingDate = bookingDate.AddMinutes(firstOrDefault.BookingServiceStartTime.TotalMinutes);
+                    bookingDate = bookingDate.AddMinutes(firstService.BookingServiceStartTime.TotalMinutes);
                 }
 
                 return bookingDate;

@@ -25,14 +25,14 @@ namespace NorraRia.Mobile.Model
         private Command _selectDateCommand;
         private Color _textColour;
 
-        public CalendarDay(DateTime startOfCalender, DateTime selectedDate, int column, int row)
+        public CalendarDay(DateTime startOfCalendar, DateTime selectedDate, int column, int row)
         {
             Column = column;
             Row = row;
             TextColour = ColourExtensions.DarkTextColour;
             BackgroundColour = Color.Transparent;
             // Runs after Column and Row are set, because Update works out the date from them.
-            Update(startOfCalender, selectedDate, false);
+            Update(startOfCalendar, selectedDate, false);
         }
 
         private DateTime _selectedDate { get; set; }
@@ -159,14 +159,14 @@ namespace NorraRia.Mobile.Model
             }
         }
 
-        public void Update(DateTime startOfCalender, DateTime selectDate, bool isSelectable)
+        public void Update(DateTime startOfCalendar, DateTime selectDate, bool isSelectable)
         {
             IsSelectable = isSelectable;
             _selectedDate = selectDate;
 
-            // Row 0, column 0 is startOfCalender; each row adds 7 days. Example: row 2, column 3
+            // Row 0, column 0 is startOfCalendar; each row adds 7 days. Example: row 2, column 3
             // gives 2*7+3 = 17 days later.
-            Date = startOfCalender.AddDays((_row + 1) * 7 + _col - 7);
+            Date = startOfCalendar.AddDays((_row + 1) * 7 + _col - 7);
             // Always hides the cell; ProcessVisibility must be called afterwards to show days of
             // the selected month.
             IsVisible = false;

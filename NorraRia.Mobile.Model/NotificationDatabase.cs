@@ -27,7 +27,7 @@ namespace NorraRia.Mobile.Model
         /// Inserts only the notifications not yet stored; existing rows keep their local read and
         /// deleted flags.
         /// </summary>
-        public async Task EnsuteNotificationsAsync(int customerId, TransmissionUnits.NotificationsTU cloudNotifications)
+        public async Task EnsureNotificationsAsync(int customerId, TransmissionUnits.NotificationsTU cloudNotifications)
         {
             foreach (var cloudNotification in cloudNotifications.Notifications)
             {
@@ -86,26 +86,26 @@ namespace NorraRia.Mobile.Model
                 .FirstOrDefaultAsync(i => i.MobileAppUserSalonNotificationId.Equals(id));
         }
 
-        public Task<int> SaveNotificationAsync(Notification Notification)
+        public Task<int> SaveNotificationAsync(Notification notification)
         {
             // Id 0 means the row has never been inserted, since AutoIncrement keys are assigned
             // from the database.
-            if (Notification.NotificationId.Equals(0))
+            if (notification.NotificationId.Equals(0))
             {
-                return _database.InsertAsync(Notification);
+                return _database.InsertAsync(notification);
             }
 
-            return _database.UpdateAsync(Notification);
+            return _database.UpdateAsync(notification);
         }
 
         /// <summary>
         /// Soft delete: the row is kept and flagged, so a later sync will not insert it again.
         /// </summary>
-        public Task<int> DeleteNotificationAsync(Notification Notification)
+        public Task<int> DeleteNotificationAsync(Notification notification)
         {
-            Notification.Deleted = true;
-            Notification.HasBeenRead = true;
-            return SaveNotificationAsync(Notification);
+            notification.Deleted = true;
+            notification.HasBeenRead = true;
+            return SaveNotificationAsync(notification);
         }
     }
 }

@@ -306,17 +306,17 @@ namespace NorraRia.Mobile.Model
         /// </summary>
         public void ClearStylistPropertyChange()
         {
-            foreach (var civm in StylistInformationViewModels)
+            foreach (var stylistInformationViewModel in StylistInformationViewModels)
             {
-                civm.PropertyChanged -= StylistPropertyChanged;
+                stylistInformationViewModel.PropertyChanged -= StylistPropertyChanged;
             }
         }
 
         public void SetupStylistPropertyChange()
         {
-            foreach (var civm in StylistInformationViewModels)
+            foreach (var stylistInformationViewModel in StylistInformationViewModels)
             {
-                civm.PropertyChanged += StylistPropertyChanged;
+                stylistInformationViewModel.PropertyChanged += StylistPropertyChanged;
             }
         }
 

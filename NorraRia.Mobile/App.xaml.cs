@@ -121,7 +121,7 @@ namespace NorraRia.Mobile
                 try
                 {
                     NotificationsTU notificationsTU = await ApiService.GetNotificationsAsync(CurrentLocalStorage.MobileNumber, customerId);
-                    await Database.EnsuteNotificationsAsync(customerId, notificationsTU);
+                    await Database.EnsureNotificationsAsync(customerId, notificationsTU);
 
                     int badgeCount = await Database.CountNotReadNotificationsAsync(customerId);
                     if (badgeCount != 0)
@@ -153,7 +153,7 @@ namespace NorraRia.Mobile
                         await MainPage.DisplayAlert(notification.Title, notification.Message, "Ok");
                         if(notification.CustomerId.Equals(0)) { return; }
                         NotificationsTU notificationsTU = await ApiService.GetNotificationsAsync(CurrentLocalStorage.MobileNumber, notification.CustomerId);
-                        await Database.EnsuteNotificationsAsync(notification.CustomerId, notificationsTU);
+                        await Database.EnsureNotificationsAsync(notification.CustomerId, notificationsTU);
 
                         MessagingCenter.Send<App, string[]>(this, "ProcessNotificationReceived", null);
                     }

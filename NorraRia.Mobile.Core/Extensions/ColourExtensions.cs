@@ -17,6 +17,6 @@ namespace NorraRia.Mobile.Core.Extensions
         public static Color Red => Color.FromHex("#D32F2F");
         public static Color SeparatorColour => Color.FromHex("#DDDDDD");
         public static Color TextColour => Color.FromHex("#555555");
-        public static Color UnSeletedColour => Color.FromHex("#CCCCCC");
+        public static Color UnselectedColour => Color.FromHex("#CCCCCC");
     }
 }

@@ -163,9 +163,9 @@ namespace NorraRia.Mobile.Services.Classes
 
 			httpClient.SetAuthorizationHeader(mobileNumber);
 
-			var PostUrl = string.Format("{0}/api/XamarinNotifications/{1}", Url, customerId);
+			var postUrl = string.Format("{0}/api/XamarinNotifications/{1}", Url, customerId);
 
-			return JsonConvert.DeserializeObject<NotificationsTU>(await httpClient.PostAsJsonAsync(PostUrl, "").Result.Content.ReadAsStringAsync());
+			return JsonConvert.DeserializeObject<NotificationsTU>(await httpClient.PostAsJsonAsync(postUrl, "").Result.Content.ReadAsStringAsync());
 		}
 
 		public async Task<NotificationTU> NotificationReadReceiptAsync(string mobileNumber, int customerId, Notification notification)
@@ -185,9 +185,9 @@ namespace NorraRia.Mobile.Services.Classes
 
 			httpClient.SetAuthorizationHeader(mobileNumber);
 
-			var PostUrl = string.Format("{0}/api/XamarinNotification/{1}", Url, customerId);
+			var postUrl = string.Format("{0}/api/XamarinNotification/{1}", Url, customerId);
 
-			return JsonConvert.DeserializeObject<NotificationTU>(await httpClient.PostAsJsonAsync(PostUrl, notificationTU).Result.Content.ReadAsStringAsync());
+			return JsonConvert.DeserializeObject<NotificationTU>(await httpClient.PostAsJsonAsync(postUrl, notificationTU).Result.Content.ReadAsStringAsync());
 		}
 
 		public async Task<ClientLoginTU> LoginAsync(string mobileNumber, string pin, int clientId, int customerId)

@@ -113,7 +113,7 @@ namespace NorraRia.Mobile.PageViewModels
             }
         }
 
-        private DateTime LastDateOfCalender
+        private DateTime LastDateOfCalendar
         {
             get
             {
@@ -343,10 +343,10 @@ namespace NorraRia.Mobile.PageViewModels
             OnPropertyChanged(nameof(RemainingTime));
             if (App.ConfirmationCountDownSeconds != 0) return;
             App.StopCountDownTimer();
-            ReturnToStylistPage();
+            ReturnToDateSelectionPage();
         }
 
-        private void ReturnToStylistPage()
+        private void ReturnToDateSelectionPage()
         {
             Device.BeginInvokeOnMainThread(() =>
             {

@@ -126,9 +126,9 @@ namespace NorraRia.Mobile.PageViewModels
             if (App.ConfirmationCountDownSeconds != 0) return;
 
             App.StopCountDownTimer();
-            ReturnToStylistPage();
+            ReturnToDateSelectionPage();
         }
-        private void ReturnToStylistPage()
+        private void ReturnToDateSelectionPage()
         {
             Device.BeginInvokeOnMainThread(() =>
             {

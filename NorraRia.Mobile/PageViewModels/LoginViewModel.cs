@@ -222,8 +222,8 @@ namespace NorraRia.Mobile.PageViewModels
         {
             IsLoading = true;
 
-            var t = new HttpClient();
-            var t1 = new ClientLoginTU()
+            var httpClient = new HttpClient();
+            var clientLogin = new ClientLoginTU()
             {
                 RemindMe = true,
                 MobileNumber = MobileNumberOrEmail,
@@ -235,7 +235,7 @@ namespace NorraRia.Mobile.PageViewModels
             // An unreachable service, or a reply that is no ClientLoginTU, ends in the catch below.
             try
             {
-                var content = await (await t.PostAsJsonAsync(url, t1)).Content.ReadAsStringAsync();
+                var content = await (await httpClient.PostAsJsonAsync(url, clientLogin)).Content.ReadAsStringAsync();
                 var response = JsonConvert.DeserializeObject<ClientLoginTU>(content);
 
                 if (response.Status == ClientLoginTU.ClientLoginStatus.Success)

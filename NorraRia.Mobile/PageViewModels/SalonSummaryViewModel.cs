@@ -440,15 +440,15 @@ namespace NorraRia.Mobile.PageViewModels
             _registerPageCommand ??
             (_registerPageCommand = new Command(HandleRegisterPage));
 
-        public ICommand PrivacypolicyCommand =>
+        public ICommand PrivacyPolicyCommand =>
             _privacyPolicyPageCommand ??
             (_privacyPolicyPageCommand = new Command(HandlePrivacyPolicy));
 
-        public ICommand ProcessLogoutCommend =>
+        public ICommand ProcessLogoutCommand =>
             _processLogoutCommand ??
             (_processLogoutCommand = new Command(HandleProcessLogout));
 
-        public ICommand ProcessNotificationsCommend =>
+        public ICommand ProcessNotificationsCommand =>
             _processNotificationsCommand ??
             (_processNotificationsCommand = new Command(HandleProcessNotifications));
 
@@ -520,7 +520,7 @@ namespace NorraRia.Mobile.PageViewModels
                         // Blocks this worker thread on the async calls; order matters: fetch,
                         // store locally, then count from the local database.
                         var notificationsTU = App.ApiService.GetNotificationsAsync(App.CurrentLocalStorage.MobileNumber, this.Salon.CustomerId).Result;
-                        App.Database.EnsuteNotificationsAsync(this.Salon.CustomerId, notificationsTU).Wait();
+                        App.Database.EnsureNotificationsAsync(this.Salon.CustomerId, notificationsTU).Wait();
                         // The count comes from the database, not the fetched list, so stored read
                         // states apply.
                         this.UnreadNotifications = App.Database.CountNotReadNotificationsAsync(this.Salon.CustomerId).Result;

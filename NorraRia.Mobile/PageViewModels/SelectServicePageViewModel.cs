@@ -254,12 +254,12 @@ namespace NorraRia.Mobile.PageViewModels
         {
             get
             {
-                var x = new List<ServiceViewModel>();
-                foreach (var v in ServiceCategoryViewModels)
-                    foreach (var s in v.ServiceViewModels)
-                        if (s.Selected) x.Add(s);
+                var selectedServices = new List<ServiceViewModel>();
+                foreach (var serviceCategory in ServiceCategoryViewModels)
+                    foreach (var service in serviceCategory.ServiceViewModels)
+                        if (service.Selected) selectedServices.Add(service);
 
-                return x;
+                return selectedServices;
             }
         }
 
@@ -372,10 +372,10 @@ namespace NorraRia.Mobile.PageViewModels
         {
             get
             {
-                var a = SelectedServices.Where(x => x.Service.HasFollowOnServices);
+                var servicesWithFollowOns = SelectedServices.Where(x => x.Service.HasFollowOnServices);
                 // Every selected service that has follow-on services must have at least one of its
                 // follow-ons selected; no such services gives true.
-                return a.Select(services => services.FollowOnServices.Count(x => x.Selected)).All(b => b != 0);
+                return servicesWithFollowOns.Select(service => service.FollowOnServices.Count(x => x.Selected)).All(selectedCount => selectedCount != 0);
             }
         }
 

@@ -333,9 +333,9 @@ namespace NorraRia.Mobile.PageViewModels
         void HookupEvents()
         {
             var services = ServiceCategoryViewModels.SelectMany(x => x.ServiceViewModels);
-            foreach (var ServiceViewModel in services)
+            foreach (var serviceViewModel in services)
             {
-                ServiceViewModel.PropertyChanged += StylistPropertyChanged;
+                serviceViewModel.PropertyChanged += StylistPropertyChanged;
             }
         }
 
@@ -367,9 +367,9 @@ namespace NorraRia.Mobile.PageViewModels
         /// </summary>
         void StylistPropertyCheck()
         {
-            foreach (var ServiceViewModel in SelectedServices)
+            foreach (var serviceViewModel in SelectedServices)
             {
-                if (ServiceViewModel.StylistInformationViewModels.Count(x => x.Selected) == 0)
+                if (serviceViewModel.StylistInformationViewModels.Count(x => x.Selected) == 0)
                 {
                     CanGoNext = false;
                     break;
@@ -389,9 +389,9 @@ namespace NorraRia.Mobile.PageViewModels
         {
             if (SelectedServices.Count == 0)
                 CanGoNext = false;
-            foreach (var ServiceViewModel in SelectedServices)
+            foreach (var serviceViewModel in SelectedServices)
             {
-                if (ServiceViewModel.StylistInformationViewModels.Count(x => x.Selected) == 0)
+                if (serviceViewModel.StylistInformationViewModels.Count(x => x.Selected) == 0)
                 {
                     CanGoNext = false;
                     break;

@@ -52,16 +52,16 @@ namespace NorraRia.Mobile.PageViewModels
             {
                 if (dailyBookingSlot != null)
                 {
-                    foreach (var calendar in dailyBookingSlot.BookingSlots)
+                    foreach (var bookingSlot in dailyBookingSlot.BookingSlots)
                     {
                         // Start times without a colon are skipped; a value such as "09:30" becomes
                         // 9 * 60 + 30 = 570 minutes.
-                        if (!calendar.StartDateTime.Contains(":"))
+                        if (!bookingSlot.StartDateTime.Contains(":"))
                         {
                             continue;
                         }
 
-                        var splitValue = calendar.StartDateTime.Split(':');
+                        var splitValue = bookingSlot.StartDateTime.Split(':');
 
                         var alternativeCalendarTime =
                             new AlternativeCalendarTime(
@@ -167,7 +167,7 @@ namespace NorraRia.Mobile.PageViewModels
         /// Steps forward from the month's last day to the following Saturday (DayOfWeek 6); for a
         /// month ending on a Wednesday (3), that adds 3 days.
         /// </summary>
-        private DateTime LastDateOfCalender
+        private DateTime LastDateOfCalendar
         {
             get
             {
@@ -370,13 +370,13 @@ namespace NorraRia.Mobile.PageViewModels
             // that day.
             CreateBooking.SelectedStartDateTime = SelectedDate.AddMinutes(calendarTime.Time.TotalMinutes);
 
-            HandleSelectTimePage();
+            HandleConfirmBookingPage();
         }
 
         /// <summary>
         /// async void, so any exception from the push is not returned to the caller.
         /// </summary>
-        async void HandleSelectTimePage()
+        async void HandleConfirmBookingPage()
         {
             await ViewModelNavigation.PushAsync(new ConfirmBookingPageViewModel(Salon, SelectedServices, Stylists,
                 DateTime.Now, CreateBooking));

@@ -117,13 +117,13 @@ namespace NorraRia.Mobile.Tests
                     new NotificationTU { MobileAppUserSalonNotificationId = 3, Title = "Gone", Deleted = true }
                 }
             };
-            database.EnsuteNotificationsAsync(101, cloud).Wait();
+            database.EnsureNotificationsAsync(101, cloud).Wait();
             Assert.Equal(1, database.CountNotReadNotificationsAsync(101).Result);
             Assert.Equal(0, database.CountNotReadNotificationsAsync(102).Result);
 
             var unread = database.GetNotificationByMobileAppUserSalonNotificationIdAsync(2).Result;
             database.DeleteNotificationAsync(unread).Wait();
-            database.EnsuteNotificationsAsync(101, cloud).Wait();
+            database.EnsureNotificationsAsync(101, cloud).Wait();
             Assert.Equal(0, database.CountNotReadNotificationsAsync(101).Result);
             Assert.Equal(new[] { "Read" }, database.ListNotificationsAsync(101, false).Result.Select(x => x.Title));
             Assert.Equal(3, database.ListNotificationsAsync(101, true).Result.Count);

@@ -71,7 +71,7 @@ namespace NorraRia.Mobile.Views.Controls
                     Margin = new Thickness(0, 0, 0, 0),
                     VerticalOptions = LayoutOptions.CenterAndExpand,
                     HorizontalOptions = LayoutOptions.EndAndExpand,
-                    TextColor = ColourExtensions.UnSeletedColour
+                    TextColor = ColourExtensions.UnselectedColour
                 };
 
                 // Both icons sit in the same cell and bind to Selected with opposite visibility,
@@ -156,7 +156,7 @@ namespace NorraRia.Mobile.Views.Controls
                     };
                     lblOnlineDescription.SetBinding(Label.TextProperty, "ServiceOnlineDescription");
 
-                    var serviceView = new Frame
+                    var followOnMessageFrame = new Frame
                     {
                         CornerRadius = 3,
                         HasShadow = false,
@@ -169,9 +169,9 @@ namespace NorraRia.Mobile.Views.Controls
                     };
                     // This frame and servicesFrame below have separate flags, so the note and the
                     // follow-on list can be shown independently.
-                    serviceView.SetBinding(IsVisibleProperty, "ShowFollowOnServiceMessage");
+                    followOnMessageFrame.SetBinding(IsVisibleProperty, "ShowFollowOnServiceMessage");
 
-                    var stackServiceStack = new StackLayout
+                    var followOnServicesStack = new StackLayout
                     {
                         Padding = new Thickness(10, 10, 10, 10),
                         HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -180,13 +180,13 @@ namespace NorraRia.Mobile.Views.Controls
                     // Each follow-on service becomes a full AlternativeServiceView of its own, so
                     // nested cards toggle their own Selected flag and can nest further if their
                     // services also have follow-on services.
-                    foreach (var serviceModel in ViewModel.FollowOnServices)
+                    foreach (var followOnService in ViewModel.FollowOnServices)
                     {
-                        if (serviceModel == null)
+                        if (followOnService == null)
                             Console.WriteLine("Follow on service is null");
                         // A null entry is still passed to the constructor; its exception is caught
                         // there and that nested card is added with no content.
-                        stackServiceStack.Children.Add(new AlternativeServiceView(serviceModel));
+                        followOnServicesStack.Children.Add(new AlternativeServiceView(followOnService));
                     }
 
                     var servicesFrame = new Frame
@@ -199,7 +199,7 @@ namespace NorraRia.Mobile.Views.Controls
                         BackgroundColor = ColourExtensions.Background,
                         HasShadow = false,
 
-                        Content = stackServiceStack
+                        Content = followOnServicesStack
                     };
                     // The nested cards are always built and added; this binding only controls
                     // whether the list is visible.
@@ -221,7 +221,7 @@ namespace NorraRia.Mobile.Views.Controls
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             VerticalOptions = LayoutOptions.CenterAndExpand,
 
-                            Children = {iconLayout, pricingLayout, lblOnlineDescription, serviceView, servicesFrame}
+                            Children = {iconLayout, pricingLayout, lblOnlineDescription, followOnMessageFrame, servicesFrame}
                         }
                     };
 

@@ -14,11 +14,11 @@ namespace NorraRia.Mobile.Views.Controls
         private Color BorderColour;
         public AlternativeStylistView(StylistInformationViewModel stylistInformationViewModel)
         {
-            // Must be set before learnMoreLabel is built, because ViewModel reads BindingContext
+            // Must be set before knownAsLabel is built, because ViewModel reads BindingContext
             // and would be null otherwise.
             BindingContext = stylistInformationViewModel;
 
-            var learnMoreLabel = new Label
+            var knownAsLabel = new Label
             {
                 FontFamily = FontExtensions.GetMontserratRegularFont(),
                 Text = ViewModel.KnownAs,
@@ -29,7 +29,7 @@ namespace NorraRia.Mobile.Views.Controls
 
             // Two columns: the name takes the remaining width and the fixed 30-unit column holds
             // the selection icon.
-            var seleteedGrid = new Grid
+            var selectionGrid = new Grid
             {
                 ColumnSpacing = 0,
                 RowSpacing = 0,
@@ -60,29 +60,29 @@ namespace NorraRia.Mobile.Views.Controls
                 TextColor = ColourExtensions.Green,
             };
 
-            var noneSeletedLabel = new FontAwesomeIcon("\uF111")
+            var unselectedLabel = new FontAwesomeIcon("\uF111")
             {
                 FontSize = 17,
                 Margin = new Thickness(0, 0, 0, 0),
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
-                TextColor = ColourExtensions.UnSeletedColour
+                TextColor = ColourExtensions.UnselectedColour
             };
 
 
             // InverseBooleanConverter shows this icon only while Selected is false.
-            noneSeletedLabel.SetBinding(IsVisibleProperty, "Selected", BindingMode.Default, new InverseBooleanConverter());
+            unselectedLabel.SetBinding(IsVisibleProperty, "Selected", BindingMode.Default, new InverseBooleanConverter());
             selectedLabel.SetBinding(IsVisibleProperty, "Selected");
-            seleteedGrid.Children.Add(learnMoreLabel, 0, 0);
-            seleteedGrid.Children.Add(selectedLabel, 1, 0);
-            seleteedGrid.Children.Add(noneSeletedLabel, 1, 0);
+            selectionGrid.Children.Add(knownAsLabel, 0, 0);
+            selectionGrid.Children.Add(selectedLabel, 1, 0);
+            selectionGrid.Children.Add(unselectedLabel, 1, 0);
 
             var content = new StackLayout
             {
                 Padding = new Thickness(10, 10, 10, 10),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Children = { seleteedGrid}
+                Children = { selectionGrid}
             };
 
             // Level goes in the left half and the optional price in the right. The two star

@@ -89,7 +89,7 @@ namespace NorraRia.Mobile.Views.Controls
         private readonly InfoPaneltem _findUsItem;
         private readonly Label _fridayHours;
         private readonly Label _mondayHours;
-        private readonly Label _saturdaydayHours;
+        private readonly Label _saturdayHours;
         private readonly Label _sundayHours;
         private readonly Label _thursdayHours;
         private readonly Label _tuesdayHours;
@@ -150,9 +150,9 @@ namespace NorraRia.Mobile.Views.Controls
             _emailUsItem.SetBinding(InfoPaneltem.TitleTextProperty, "EmailAddress");
 
             //tapped
-            var emailUsUsTapGestureRecogniser = new TapGestureRecognizer();
-            emailUsUsTapGestureRecogniser.Tapped += EmailUsOnTapGestureRecognizerTapped;
-            _emailUsItem.GestureRecognizers.Add(emailUsUsTapGestureRecogniser);
+            var emailUsTapGestureRecogniser = new TapGestureRecognizer();
+            emailUsTapGestureRecogniser.Tapped += EmailUsOnTapGestureRecognizerTapped;
+            _emailUsItem.GestureRecognizers.Add(emailUsTapGestureRecogniser);
 
             _websiteItem = new InfoPaneltem("\uF0AC", "View us", true)
             {
@@ -330,7 +330,7 @@ namespace NorraRia.Mobile.Views.Controls
                 TextColor = ColourExtensions.OpeningHoursColour
             };
 
-            _saturdaydayHours = new Label
+            _saturdayHours = new Label
             {
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 FontFamily = FontExtensions.GetMontserratRegularFont(),
@@ -340,7 +340,7 @@ namespace NorraRia.Mobile.Views.Controls
             this.SetBinding(SaturdayProperty, "SaturdayOpeningTimes");
 
             openingTimesGrid.Children.Add(saturdayHeading, 0, 6);
-            openingTimesGrid.Children.Add(_saturdaydayHours, 1, 6);
+            openingTimesGrid.Children.Add(_saturdayHours, 1, 6);
 
             _aboutLabel = new Label
             {
@@ -515,7 +515,7 @@ namespace NorraRia.Mobile.Views.Controls
         private static void SaturdayPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var ucInfoPanel = (InfoPanel) bindable;
-            ucInfoPanel._saturdaydayHours.Text = newValue != null ? newValue.ToString() : "TO BE ENTERED";
+            ucInfoPanel._saturdayHours.Text = newValue != null ? newValue.ToString() : "TO BE ENTERED";
         }
 
         private static void SundayPropertyChanged(BindableObject bindable, object oldValue, object newValue)

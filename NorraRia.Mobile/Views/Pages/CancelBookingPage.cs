@@ -129,17 +129,17 @@ namespace NorraRia.Mobile.Views.Pages
                 return;
             }
 
-            var newsAsFullPage = new AlternativeBookingView(ViewModel.BookingViewModel)
+            var bookingView = new AlternativeBookingView(ViewModel.BookingViewModel)
             {
                 Padding = new Thickness(0, 10, 0, 0)
             };
 
             // The booking is hidden while loading, which matches the disabled confirm button.
-            newsAsFullPage.SetBinding(IsVisibleProperty, nameof(ViewModel.IsLoading), converter: new InverseBooleanConverter());
+            bookingView.SetBinding(IsVisibleProperty, nameof(ViewModel.IsLoading), converter: new InverseBooleanConverter());
 
             // Clearing first keeps a repeat appearance from stacking a second copy of the booking.
             _bookingToConfirm.Children.Clear();
-            _bookingToConfirm.Children.Add(newsAsFullPage);
+            _bookingToConfirm.Children.Add(bookingView);
             // Marks loading as done so the booking shows and the confirm button becomes active.
             ViewModel.IsLoading = false;
         }

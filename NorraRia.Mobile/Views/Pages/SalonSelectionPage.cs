@@ -49,11 +49,11 @@ namespace NorraRia.Mobile.Views.Pages
 			foreach (var salon in ViewModel.Salons)
 			{
 				var salonView = new AlternativeSalonView(salon);
-				var tgr = new TapGestureRecognizer();
+				var tapGestureRecognizer = new TapGestureRecognizer();
 				// The lambda captures the loop variable, which is a fresh variable on each foreach
 				// pass, so each card reports its own salon.
-				tgr.Tapped += (s, e) => ViewModel.HandleItemSelected(salon);
-				salonView.GestureRecognizers.Add(tgr);
+				tapGestureRecognizer.Tapped += (s, e) => ViewModel.HandleItemSelected(salon);
+				salonView.GestureRecognizers.Add(tapGestureRecognizer);
 				stackLayout.Children.Add(salonView);
 			}
 

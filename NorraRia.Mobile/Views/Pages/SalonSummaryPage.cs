@@ -102,7 +102,7 @@ namespace NorraRia.Mobile.Views.Pages
 				// The binding paths are plain strings, so they must match the view model's
 				// property names exactly, spelling included; a mismatch only fails silently at run
 				// time.
-				notificationsButton.SetBinding(Button.CommandProperty, "ProcessNotificationsCommend");
+				notificationsButton.SetBinding(Button.CommandProperty, "ProcessNotificationsCommand");
 				notificationsButton.SetBinding(Button.IsVisibleProperty, "IsLoggedIn");
 				notificationsButton.SetBinding(Button.TextProperty, "NotificationButtonText");
 
@@ -119,7 +119,7 @@ namespace NorraRia.Mobile.Views.Pages
 					HeightRequest = 50,
 					CornerRadius = 5
 				};
-				logOutButton.SetBinding(Button.CommandProperty, "ProcessLogoutCommend");
+				logOutButton.SetBinding(Button.CommandProperty, "ProcessLogoutCommand");
 				logOutButton.SetBinding(Button.IsVisibleProperty, "IsLoggedIn");
 
 				var loginButton = new Button
@@ -171,7 +171,7 @@ namespace NorraRia.Mobile.Views.Pages
 				};
 				// Privacy Policy has no visibility binding, so it shows whenever the button panel
 				// shows.
-				privacyButton.SetBinding(Button.CommandProperty, "PrivacypolicyCommand");
+				privacyButton.SetBinding(Button.CommandProperty, "PrivacyPolicyCommand");
 
 				var onlineDisabledLabel = new NorraRiaLabel
 				{

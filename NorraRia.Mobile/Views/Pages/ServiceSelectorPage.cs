@@ -48,13 +48,13 @@ namespace NorraRia.Mobile.Views.Pages
 
          // These two skin-test alerts have fixed text and differ only in which view model flag
          // shows them.
-         var warningSkinTestIgnoreView = new Warning(ColourExtensions.Red,
+         var warningSkinTestAlertView = new Warning(ColourExtensions.Red,
                         "Some services require a skin test 48hrs prior to the appointment, please call the salon to book. Thank you");
-                warningSkinTestIgnoreView.SetBinding(IsVisibleProperty, nameof(ViewModel.ShouldDisplaySkinTestAlert));
+                warningSkinTestAlertView.SetBinding(IsVisibleProperty, nameof(ViewModel.ShouldDisplaySkinTestAlert));
 
-         var warningSkinTestUIOMessageView = new Warning(ColourExtensions.Red,
+         var warningSkinTestAlertIgnoreOnView = new Warning(ColourExtensions.Red,
                         "Some services require a skin test 48hrs prior to the appointment");
-                warningSkinTestUIOMessageView.SetBinding(IsVisibleProperty, nameof(ViewModel.ShouldDisplaySkinTestAlertWithIgnoreOn));
+                warningSkinTestAlertIgnoreOnView.SetBinding(IsVisibleProperty, nameof(ViewModel.ShouldDisplaySkinTestAlertWithIgnoreOn));
 
          var warningSkinTestView = new Warning(ColourExtensions.Amber, "");
                 warningSkinTestView.SetBinding(IsVisibleProperty, nameof(ViewModel.ShouldDisplaySkinTestWarning));
@@ -107,7 +107,7 @@ namespace NorraRia.Mobile.Views.Pages
                 var cancelButton = GetCancelButton(ColourExtensions.Red, "Cancel");
                 cancelButton.SetBinding(Button.CommandProperty, nameof(ViewModel.ReturnToMainPageCommand));
 
-                var stackLayout2 = new StackLayout
+                var outerStackLayout = new StackLayout
                 {
                     Margin = new Thickness(0, 0, 0, 0),
                     Padding = new Thickness(0, 0, 0, 0),
@@ -116,8 +116,8 @@ namespace NorraRia.Mobile.Views.Pages
                     Children =
                 {
                     warningCustomMessageView,
-                    warningSkinTestIgnoreView,
-                    warningSkinTestUIOMessageView,
+                    warningSkinTestAlertView,
+                    warningSkinTestAlertIgnoreOnView,
                     warningSkinTestView,
                     _stackLayout,
                     cancelButton
@@ -132,7 +132,7 @@ namespace NorraRia.Mobile.Views.Pages
                 };
                 var scrollView = new ScrollView {Margin = new Thickness(0, 0, 0, 20) };
 
-                scrollView.Content = stackLayout2;
+                scrollView.Content = outerStackLayout;
 
                 frame.Content = scrollView;
 

@@ -78,7 +78,7 @@ namespace NorraRia.Mobile.Views.Pages
          var cancelButton = GetCancelButton(ColourExtensions.Red, "Cancel");
             cancelButton.SetBinding(Button.CommandProperty, nameof(ViewModel.ReturnToMainPageCommand));
 
-            var stackLayout2 = new StackLayout
+            var outerStackLayout = new StackLayout
             {
                 Margin = new Thickness(0, 0, 0, 20),
                 Padding = new Thickness(0, 0, 0, 0),
@@ -96,7 +96,7 @@ namespace NorraRia.Mobile.Views.Pages
                 BackgroundColor = ColourExtensions.Background,
                 HasShadow = false,
                 Padding = new Thickness(0, 0, 0, 0),
-                Content =  new ScrollView { Content = stackLayout2 }
+                Content =  new ScrollView { Content = outerStackLayout }
             };
 
 
