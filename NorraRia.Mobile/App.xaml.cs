@@ -228,13 +228,11 @@ namespace NorraRia.Mobile
                 if (Salons.Count > 1)
                 {
                     SalonSummaryPagePosition = 1;
-                    NavigationFrame navigationFrame = new NavigationFrame(new SalonSelectionViewModel() { Salons = Salons });
-                    return navigationFrame.Root;
+                    return new NavigationFrame(new SalonSelectionViewModel() { Salons = Salons }).Root;
                 }
 
                 SalonSummaryPagePosition = 0;
-                NavigationFrame navigationFrameS = new NavigationFrame(new SalonSummaryViewModel() { Salon = Salons.FirstOrDefault() });
-                return navigationFrameS.Root;
+                return new NavigationFrame(new SalonSummaryViewModel() { Salon = Salons.FirstOrDefault() }).Root;
             }
             catch (Exception ex)
             {

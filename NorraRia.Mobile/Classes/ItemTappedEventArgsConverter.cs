@@ -12,10 +12,8 @@ namespace NorraRia.Mobile.Classes
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var itemTappedArgs = (value as ItemTappedEventArgs);
-
             // Any other value throws rather than passing null on.
-            if (!(value is ItemTappedEventArgs))
+            if (!(value is ItemTappedEventArgs itemTappedArgs))
             {
                 throw new ArgumentException("Expected TappedEventArgs as value", nameof(value));
             }

@@ -227,10 +227,8 @@ namespace NorraRia.Mobile.PageViewModels
 
         private async void BookingViewModelOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (!(sender is BookingViewModel) || !e.PropertyName.Equals(nameof(BookingViewModel.BookingAction)))
+            if (!(sender is BookingViewModel booking) || !e.PropertyName.Equals(nameof(BookingViewModel.BookingAction)))
                 return;
-
-            var booking = (BookingViewModel)sender;
 
             switch (booking.BookingAction)
             {

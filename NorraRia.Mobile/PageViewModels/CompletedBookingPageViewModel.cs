@@ -129,10 +129,10 @@ namespace NorraRia.Mobile.PageViewModels
 
                      // This view is filled only when the bound page is a CompletedPage; any other
                      // page shows nothing.
-                     if (Page is CompletedPage)
+                     if (Page is CompletedPage completedPage)
                      {
-                         ((CompletedPage)Page).BookingToConfirm.Children.Clear();
-                         ((CompletedPage)Page).BookingToConfirm.Children.Add(new AlternativeConfirmBooking(CreateBooking.BookingToConfirm));
+                         completedPage.BookingToConfirm.Children.Clear();
+                         completedPage.BookingToConfirm.Children.Add(new AlternativeConfirmBooking(CreateBooking.BookingToConfirm));
                      }
 
                      // Cleared once the confirmation is shown.

@@ -402,7 +402,6 @@ namespace NorraRia.Mobile.PageViewModels
                         StartTimer();
 
                         App.PendingBookingId = CreateBooking.PendingBookingId;
-                        CreateBooking.PendingBookingId = CreateBooking.PendingBookingId;
                         ViewModelNavigation.RemoveTimeSelectorFromStack(CreateBooking.PendingBookingId);
 
                         CreateBooking.BookingToConfirm.BookingId = CreateBooking.BookingId;

@@ -452,8 +452,7 @@ namespace NorraRia.Mobile.PageViewModels
         /// </summary>
         async void HandleProcessRegister()
         {
-            var validationContext = ValidationHelper.IsFormValid(RegisterTU, Page);
-            if (!validationContext)
+            if (!ValidationHelper.IsFormValid(RegisterTU, Page))
             {
                 return;
             }

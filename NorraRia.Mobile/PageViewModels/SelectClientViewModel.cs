@@ -80,7 +80,7 @@ namespace NorraRia.Mobile.PageViewModels
         {
             var btn = sender as Button;
 
-            if (!(btn?.BindingContext is int))
+            if (!(btn?.BindingContext is int clientId))
             {
                 return;
             }
@@ -90,11 +90,11 @@ namespace NorraRia.Mobile.PageViewModels
             // bookings.
             if (_pageType.Equals(PageType.MakeBooking))
             {
-                await ViewModelNavigation.PushAsync(new SelectServicePageViewModel(Salon, (int) btn.BindingContext, null, false, false));
+                await ViewModelNavigation.PushAsync(new SelectServicePageViewModel(Salon, clientId, null, false, false));
             }
             else
             {
-                await ViewModelNavigation.PushAsync(new BookingsViewModel(Salon, (int) btn.BindingContext));
+                await ViewModelNavigation.PushAsync(new BookingsViewModel(Salon, clientId));
             }
         }
     }

@@ -1,5 +1,4 @@
 using Autofac;
-using Newtonsoft.Json;
 using NorraRia.Mobile.Core;
 using NorraRia.Mobile.Core.Converters;
 using NorraRia.Mobile.Core.Extensions;
@@ -73,9 +72,6 @@ namespace NorraRia.Mobile.PageViewModels
                         row)));
                 }
             }
-
-
-            var page = (DateSelectorPage) Page;
 
             foreach (var calendarDayView in CalendarDayViews)
             {
@@ -584,8 +580,6 @@ namespace NorraRia.Mobile.PageViewModels
                 Rebooking = _rebooking,
                 Reschedule = _rescheduling
             };
-
-            JsonConvert.SerializeObject(CreateBooking);
 
             Device.BeginInvokeOnMainThread(async () =>
             {

@@ -104,7 +104,6 @@ namespace NorraRia.Mobile.PageViewModels
             get
             {
                 return ServiceCategoryViewModels.SelectMany(x => x.ServiceViewModels.Where(y => y.Selected))
-                    .Select(x => x)
                     .ToList();
             }
         }

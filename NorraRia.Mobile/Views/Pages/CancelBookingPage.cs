@@ -24,16 +24,6 @@ namespace NorraRia.Mobile.Views.Pages
         {
             Title = "Cancel Booking";
 
-            // Built but never added to the layout; the same text appears through MessageWithFrame.
-            var label = new Label()
-            {
-                Text = "Please review the booking below and click 'Confirm cancellation' if you wish to continue.",
-                FontFamily = FontExtensions.GetMontserratRegularFont(),
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                TextColor = ColourExtensions.TextColour
-            };
-
             ActivityInd = new ActivityIndicator
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,

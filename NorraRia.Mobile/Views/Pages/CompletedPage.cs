@@ -107,14 +107,9 @@ namespace NorraRia.Mobile.Views.Pages
             };
         }
 
-        /// <summary>
-        /// Reads the view model without using it, so appearing changes nothing beyond what the base
-        /// page does.
-        /// </summary>
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            var viewModel = this.ViewModel;
         }
     }
 }
