@@ -381,25 +381,14 @@ namespace NorraRia.Mobile.PageViewModels
         }
 
         /// <summary>
-        /// Runs the same check as StylistPropertyCheck on any property change of a hooked service,
+        /// Runs StylistPropertyCheck on any property change of a hooked service,
         /// whatever property changed; with no service selected any more, CanGoNext is false.
         /// </summary>
         void StylistPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (SelectedServices.Count == 0)
                 CanGoNext = false;
-            foreach (var serviceViewModel in SelectedServices)
-            {
-                if (serviceViewModel.StylistInformationViewModels.Count(x => x.Selected) == 0)
-                {
-                    CanGoNext = false;
-                    break;
-                }
-                else
-                {
-                    CanGoNext = true;
-                }
-            }
+            StylistPropertyCheck();
         }
 
         /// <summary>
